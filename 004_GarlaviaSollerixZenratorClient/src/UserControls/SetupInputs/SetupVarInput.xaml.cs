@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Garlavia.Sollerix.Zenrator.Client.UserControls.SetupInputs
+{
+    // Interaction logic for SetupVarInput.xaml
+    public partial class SetupVarInput : UserControl
+    {
+        /// <summary>
+        /// Only loads the XAML; this class adds no logic of its own.
+        /// </summary>
+        public SetupVarInput()
+        {
+            InitializeComponent();
+        }
+    }
+}

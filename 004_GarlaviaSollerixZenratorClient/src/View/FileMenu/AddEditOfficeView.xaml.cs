@@ -1,0 +1,30 @@
+using System.Windows;
+using System.Windows.Input;
+using Garlavia.Sollerix.Zenrator.Client.ViewModel;
+
+namespace Garlavia.Sollerix.Zenrator.Client.View.FileMenu
+{
+    /// <summary>
+    /// Interaction logic for AddEditOfficeView.xaml
+    /// </summary>
+    public partial class AddEditOfficeView
+    {
+        public AddEditOfficeView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs on Loaded, so the DataContext must already be an OfficeViewModel or the cast
+        /// throws. An ID of 0 means a new office.
+        /// </summary>
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            // A new office needs its ID typed first; an existing one opens on Cancel.
+            if (((OfficeViewModel)DataContext).ID == 0)
+                Keyboard.Focus(txtID);//Set the cursor inside of ID control
+            else
+                Keyboard.Focus(btnCancel);//otherwise set to Cancel.
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Windows;
+using System.Windows.Input;
+
+namespace Garlavia.Sollerix.Zenrator.Client.View.FileMenu
+{
+    /// <summary>
+    /// Interaction logic for AllOfficesView.xaml
+    /// </summary>
+    public partial class AllOfficesView
+    {
+        public AllOfficesView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Items are counted at load time, so the list must be filled before the screen loads.
+        /// </summary>
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            // With no offices the likely next step is Add, so focus goes there.
+            if (lvOffices.Items.Count > 0)
+                Keyboard.Focus(btnClose);
+            else
+                Keyboard.Focus(btnAdd);
+        }
+    }
+}
