@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using System.Data.SQLite;
 
-using Garlavia.Sollerix.Zenrator.SQLiteBuilder;
 using Garlavia.Sollerix.Zenrator.Config;
 using Garlavia.Sollerix.Zenrator.Common;
 

@@ -2,7 +2,6 @@ using System;
 
 using System.Data.SQLite;
 
-using Garlavia.Sollerix.Zenrator.SQLiteBuilder;
 using Garlavia.Sollerix.Zenrator.Config;
 using Garlavia.Sollerix.Zenrator.Common;
 

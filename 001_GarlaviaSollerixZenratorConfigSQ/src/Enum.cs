@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using System.Data.SQLite;
 
-using Garlavia.Sollerix.Zenrator.SQLiteBuilder;
 using Garlavia.Sollerix.Zenrator.Common;
 
 
@@ -44,7 +43,7 @@ namespace Garlavia.Sollerix.Zenrator.ConfigSQLiteParser
                 // On failure the arrays stay unset while noOfItems is 0.
                 enumDef.noOfItems = numOfItems;
                 enumDef.strings = readStr.ToArray();
-                enumDef.values = values.ToArray();
+                enumDef.values = values.ConvertAll(v => (int)v).ToArray();
             }
             catch (Exception)
             {
