@@ -41,7 +41,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.Model
                        {
                            TimeStamp = timeStamp,
                            CompInfo = null,
-                           PacketType = PacketTypeEnum.Data,
+                           PacketType = PacketTypeEnum.NormalData,
                            Value = value,
                            DisplayValue = displayValue,
                            IsRealTimeStable = isRealTimeStable,

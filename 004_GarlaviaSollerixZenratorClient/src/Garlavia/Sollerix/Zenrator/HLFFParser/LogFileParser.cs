@@ -963,7 +963,7 @@ namespace Garlavia.Sollerix.Zenrator.HLFFParser
             TDataPoint dataPoint = new TDataPoint();
             dataPoint.TimeStamp = timeStamp;
             dataPoint.CompInfo = compInfo;
-            dataPoint.PacketType = PacketTypeEnum.Data;
+            dataPoint.PacketType = PacketTypeEnum.NormalData;
             // Bit 0 of the status byte set means the reading is unstable.
             dataPoint.Stable = GetStability(packet[1]);
             dataPoint.Status = packet[1];

@@ -4,7 +4,7 @@ namespace Garlavia.Sollerix.Zenrator.HLFFParser
     /// Each value tells which kind of log packet a reading came from.
     /// </summary>
     public enum PacketTypeEnum {
-        Data,   /*!< indicates a DATA packet */
+        NormalData,   /*!< indicates a DATA packet */
         User,   /*!< indicates a USER packet */
         System  /*!< indicates a SYSTEM packet */
     };

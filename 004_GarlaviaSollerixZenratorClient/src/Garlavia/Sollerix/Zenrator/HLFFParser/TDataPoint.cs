@@ -1,5 +1,4 @@
 using System;
-using Garlavia.Sollerix.Zenrator.SelvenorData.TagData;
 
 namespace Garlavia.Sollerix.Zenrator.HLFFParser
 {
