@@ -8,8 +8,6 @@ using System.Windows;
 using System.Windows.Threading;
 using Garlavia.Sollerix.Zenrator.Common.HepiDataTypes;
 
-using Garlavia.Sollerix.HEPI.DebugDataFile;
-
 namespace Garlavia.Sollerix.HEPI
 {
   public class CommunicationModule : IDisposable
@@ -82,7 +80,7 @@ namespace Garlavia.Sollerix.HEPI
 
       if (SendReceive(cmd, numRetries) == true)
       {
-        hepiErrorNum = HEPI_ErrorCodesEnum.NO_ERROR;
+        hepiErrorNum = HEPI_ErrorCodesEnum.HEPI_NO_ERROR;
       }
 
       // Set after every call made while open, whether it succeeded or failed.
@@ -316,6 +314,7 @@ namespace Garlavia.Sollerix.HEPI
         if (_theDevice != null)
         {
           _iface = _theDevice.Interfaces[0];
+          this.Interfaces = new ProtocolInterfaceCollection(_theDevice.Interfaces);
           _iface.InPipe.Policy.PipeTransferTimeout = USB_TRANSFER_TIMEOUT;
           _iface.OutPipe.Policy.PipeTransferTimeout = USB_TRANSFER_TIMEOUT;
           _iface.InPipe.Flush();
@@ -323,6 +322,7 @@ namespace Garlavia.Sollerix.HEPI
         }
         else
         {
+          this.Interfaces = null;
           this._isOpen = false;
         }
       }
@@ -373,7 +373,8 @@ namespace Garlavia.Sollerix.HEPI
 
     public static CommunicationModule GetSingleDevice(Guid guid)
     {
-      return null;
+      USBDeviceInfo[] devices = USBDevice.GetDevices(guid);
+      return (devices.Length > 0) ? new CommunicationModule(devices[0]) : null;
     }
 
     private int _pipeTransferTimeout;
