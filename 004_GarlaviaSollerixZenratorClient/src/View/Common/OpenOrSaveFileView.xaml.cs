@@ -102,12 +102,12 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.Common
                     sFolder = Environment.GetFolderPath(Environment.SpecialFolder.MyVideos);
                 }
 
-                if (sFolder.IndexOf("::") > -1) //if this is a PIDL path
+                if (sFolder != null && sFolder.IndexOf("::") > -1) //if this is a PIDL path
                 {
                     var path = fldrView.Utilities.PIDLConcat(fldrView.SelectedNode.Parent.Pidl, fldrView.SelectedNode.PIDLRelative);
                     sFolder = fldrView.Utilities.PathFromPIDL(path);
                 }
-                else if (sFolder.IndexOf("}:") > -1) //use this for speacil static PIDLs
+                else if (sFolder != null && sFolder.IndexOf("}:") > -1) //use this for speacil static PIDLs
                 {
                     sFolder = sFolder.Remove(0, sFolder.IndexOf("}:"));
                 }

@@ -151,30 +151,30 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.Common
 
                 // The checks are independent, so if a node matches more than one, the last match
                 // wins.
-                if (fldrView.SelectedNode.IsSpecialFolder(LogicNP.FolderViewControl.SpecialFolders.MyDocuments))
+                if (fldrView.SelectedNode.IsSpecialFolder(LogicNP.FolderViewControl.SpecialFolders.CSIDL_PERSONAL))
                 {
                     path = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 }
-                if (fldrView.SelectedNode.IsSpecialFolder(LogicNP.FolderViewControl.SpecialFolders.MyMusic))
+                if (fldrView.SelectedNode.IsSpecialFolder(LogicNP.FolderViewControl.SpecialFolders.CSIDL_MYMUSIC))
                 {
                     path = Environment.GetFolderPath(Environment.SpecialFolder.MyMusic);
                 }
-                if (fldrView.SelectedNode.IsSpecialFolder(LogicNP.FolderViewControl.SpecialFolders.MyPictures))
+                if (fldrView.SelectedNode.IsSpecialFolder(LogicNP.FolderViewControl.SpecialFolders.CSIDL_MYPICTURES))
                 {
                     path = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
                 }
-                if (fldrView.SelectedNode.IsSpecialFolder(LogicNP.FolderViewControl.SpecialFolders.MyVideos))
+                if (fldrView.SelectedNode.IsSpecialFolder(LogicNP.FolderViewControl.SpecialFolders.CSIDL_MYVIDEO))
                 {
                     path = Environment.GetFolderPath(Environment.SpecialFolder.MyVideos);
                 }
                 // A path containing "::" is a shell namespace path, not a file system path. The
                 // real path is rebuilt from the parent's PIDL plus the node's relative PIDL.
-                if (path.IndexOf("::") > -1)
+                if (path != null && path.IndexOf("::") > -1)
                 {
                     PIDL pidl = fldrView.Utilities.PIDLConcat(fldrView.SelectedNode.Parent.Pidl, fldrView.SelectedNode.PIDLRelative);
                     path = fldrView.Utilities.PathFromPIDL(pidl);
                 }
-                else if (path.IndexOf("}:") > -1)
+                else if (path != null && path.IndexOf("}:") > -1)
                 {
                     path = path.Remove(0, path.IndexOf("}:"));
                 }
@@ -226,19 +226,19 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.Common
                     if (evt.Item.IsFolder())
                     {
                         string path;
-                        if (evt.Item.IsSpecialFolder(LogicNP.FileViewControl.SpecialFolders.MyDocuments))
+                        if (evt.Item.IsSpecialFolder(LogicNP.FileViewControl.SpecialFolders.CSIDL_PERSONAL))
                         {
                             path = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                         }
-                        else if (evt.Item.IsSpecialFolder(LogicNP.FileViewControl.SpecialFolders.MyMusic))
+                        else if (evt.Item.IsSpecialFolder(LogicNP.FileViewControl.SpecialFolders.CSIDL_MYMUSIC))
                         {
                             path = Environment.GetFolderPath(Environment.SpecialFolder.MyMusic);
                         }
-                        else if (evt.Item.IsSpecialFolder(LogicNP.FileViewControl.SpecialFolders.MyPictures))
+                        else if (evt.Item.IsSpecialFolder(LogicNP.FileViewControl.SpecialFolders.CSIDL_MYPICTURES))
                         {
                             path = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
                         }
-                        else if (evt.Item.IsSpecialFolder(LogicNP.FileViewControl.SpecialFolders.MyVideos))
+                        else if (evt.Item.IsSpecialFolder(LogicNP.FileViewControl.SpecialFolders.CSIDL_MYVIDEO))
                         {
                             path = Environment.GetFolderPath(Environment.SpecialFolder.MyVideos);
                         }

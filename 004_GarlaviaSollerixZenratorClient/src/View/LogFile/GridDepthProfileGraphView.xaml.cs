@@ -13,10 +13,7 @@ using Garlavia.Sollerix.Zenrator.Client.Code;
 using Garlavia.Sollerix.Zenrator.Client.DataAccess;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile;
-using Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile.FilterControl;
-using Garlavia.Sollerix.Zenrator.Client.Model.EventArguments;
 using Garlavia.Sollerix.Zenrator.Client.Model;
-using Garlavia.Sollerix.Zenrator.Client.ViewModel.Setup;
 
 namespace Garlavia.Sollerix.Zenrator.Client.View.LogFile
 {
@@ -113,7 +110,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.LogFile
 
 
                     // Cells whose reading is not depth-profile stable get an orange background.
-                    DataTrigger DataTrigger_Stability = new DataTrigger { Binding = new Binding(String.Format("[{0}].IsDepthProfileStable", par.IndexInParameterList)), Value = false };
+                    DataTrigger DataTrigger_Stability = new DataTrigger { Binding = new Binding(String.Format("[{0}].IsDepthProfileStable", par.IndexInHistoricalGridParameterList)), Value = false };
                     SolidColorBrush BackgroundColor = new SolidColorBrush(Color.FromArgb(255, 255, 179, 102));
                     DataTrigger_Stability.Setters.Add(new Setter(TextBlock.BackgroundProperty, BackgroundColor));
                     

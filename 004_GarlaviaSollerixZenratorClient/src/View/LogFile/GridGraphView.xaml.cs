@@ -169,7 +169,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.LogFile
                         {
                             DataTrigger trigger = new DataTrigger
                             {
-                                Binding = new Binding("[" + paramVM.IndexInParameterList + "].IsRealTimeStable"),
+                                Binding = new Binding("[" + paramVM.IndexInHistoricalGridParameterList + "].IsRealTimeStable"),
                                 Value = false
                             };
                             var brush = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 255, 179, 102));

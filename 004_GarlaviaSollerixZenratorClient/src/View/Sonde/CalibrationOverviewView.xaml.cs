@@ -1,12 +1,9 @@
 using System.Windows.Controls;
 using System.Windows;
 using System.Globalization;
-using Garlavia.Sollerix.Zenrator.Client.Helpers;
 using Garlavia.Sollerix.Zenrator.Client.View.Common;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde;
-using ConfigSQLiteLib;
-using Garlavia.Sollerix.Zenrator.Parser;
 
 namespace Garlavia.Sollerix.Zenrator.Client.View.Sonde
 {

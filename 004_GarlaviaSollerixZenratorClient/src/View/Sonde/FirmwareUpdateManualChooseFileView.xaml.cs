@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.View.Common;
-using Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde.UpdateFirmware;
 using UIStrings = Garlavia.Sollerix.Zenrator.Client.ConfigFile.UIStrings;
 
 namespace Garlavia.Sollerix.Zenrator.Client.View.Sonde {

@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using Garlavia.Sollerix.Zenrator.Client.Events;
-using Garlavia.Sollerix.Zenrator.Client.Services;
+using Garlavia.Sollerix.Zenrator.Client.Service;
 using Garlavia.Sollerix.Zenrator.Client.View.Common;
-using Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde.UpdateFirmware;
 
 namespace Garlavia.Sollerix.Zenrator.Client.View.Sonde
 {

@@ -4,7 +4,6 @@ using Garlavia.Sollerix.Zenrator.Client.Code;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.View.Common;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
-using Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde.UpdateFirmware;
 using MessageBox = System.Windows.MessageBox;
 
 namespace Garlavia.Sollerix.Zenrator.Client.View.Sonde

@@ -91,13 +91,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.Sonde
                     // that was clicked.
                     cbox.IsChecked = false;
                     
-                    viewModel.DefaultMsgVisibility = Visibility.Visible;
-                    viewModel.ErrorMsgVisibility = Visibility.Hidden;
+                    viewModel.DefaultMsgVisibility = Visibility.Hidden;
+                    viewModel.ErrorMsgVisibility = Visibility.Visible;
                 }
                 else
                 {
-                    viewModel.ErrorMsgVisibility = Visibility.Visible;
-                    viewModel.DefaultMsgVisibility = Visibility.Hidden;
+                    viewModel.ErrorMsgVisibility = Visibility.Hidden;
+                    viewModel.DefaultMsgVisibility = Visibility.Visible;
                 }
 
             }

@@ -96,21 +96,21 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.Sonde
             {
                 string path = fldrView.SelectedNode.Path; //This gets the currently selected path in FolderView
 
-                if (fldrView.SelectedNode.IsSpecialFolder(LogicNP.FolderViewControl.SpecialFolders.Personal))
+                if (fldrView.SelectedNode.IsSpecialFolder(LogicNP.FolderViewControl.SpecialFolders.CSIDL_PERSONAL))
                 {
                     path = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 }
 
                 // A "::" path is a shell namespace name, not a disk path, so the real path is
                 // rebuilt from the parent PIDL plus the node's relative PIDL.
-                if (path.IndexOf("::") > -1)
+                if (path != null && path.IndexOf("::") > -1)
                 {
                     LogicNP.FolderViewControl.PIDL fullPIDL = fldrView.Utilities.PIDLConcat(fldrView.SelectedNode.Parent.Pidl, fldrView.SelectedNode.PIDLRelative);
                     path = fldrView.Utilities.PathFromPIDL(fullPIDL);
                 }
-                else if (path.IndexOf("}:") > -1)
+                else if (path != null && path.IndexOf("}:") > -1)
                 {
-                    path = path.Remove(0, path.IndexOf("):"));
+                    path = path.Remove(0, path.IndexOf("}:"));
                 }
 
 

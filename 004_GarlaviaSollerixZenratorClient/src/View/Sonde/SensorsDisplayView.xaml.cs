@@ -3,7 +3,6 @@ using System.Timers;
 using System.Windows.Controls;
 using System.Windows;
 using log4net;
-using Garlavia.Sollerix.Products.Sonde.DataObject;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.Code;

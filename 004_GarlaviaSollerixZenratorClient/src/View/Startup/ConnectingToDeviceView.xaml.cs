@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using Garlavia.Sollerix.Zenrator.Client.Services;
+using Garlavia.Sollerix.Zenrator.Client.Service;
 using UIStrings = Garlavia.Sollerix.Zenrator.Client.ConfigFile.UIStrings;
 
 namespace Garlavia.Sollerix.Zenrator.Client.View.Startup

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
-using Garlavia.Sollerix.Zenrator.Client.Services;
+using Garlavia.Sollerix.Zenrator.Client.Service;
 using MessageBox = System.Windows.MessageBox;
 
 namespace Garlavia.Sollerix.Zenrator.Client.View.Startup {

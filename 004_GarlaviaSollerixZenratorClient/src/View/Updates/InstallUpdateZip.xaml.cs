@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Garlavia.Sollerix.Zenrator.Client.Services;
+using Garlavia.Sollerix.Zenrator.Client.Service;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
 
 namespace Garlavia.Sollerix.Zenrator.Client.View.Updates
