@@ -2,7 +2,6 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
 {
     using Chilkat;
     using Garlavia.Sollerix.Zenrator.Client.ViewModel;
-    using Garlavia.Sollerix.Zenrator.Data;
     using System;
     using System.Diagnostics.CodeAnalysis;
 

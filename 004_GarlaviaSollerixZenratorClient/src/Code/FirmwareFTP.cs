@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Chilkat;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel;
-using Garlavia.Sollerix.Zenrator.Data;
 
 namespace Garlavia.Sollerix.Zenrator.Client.Code
 {

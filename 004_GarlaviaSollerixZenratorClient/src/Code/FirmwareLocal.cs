@@ -1,8 +1,6 @@
 using Garlavia.Sollerix.Zenrator.Client.Code;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel;
-using Garlavia.Sollerix.Zenrator.Common.FileSystem;
-using GarlaviaHEPI;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

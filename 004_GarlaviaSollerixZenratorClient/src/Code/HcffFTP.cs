@@ -1,7 +1,6 @@
 using System;
 using Chilkat;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel;
-using Garlavia.Sollerix.Zenrator.Data;
 
 
 namespace Garlavia.Sollerix.Zenrator.Client.Code

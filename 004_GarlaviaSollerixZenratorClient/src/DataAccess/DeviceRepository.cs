@@ -319,7 +319,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                     // The report is requested with index 0, not with the port, so it reads
                     // whatever device HepiCom currently has selected.
                     HEPI_ErrorCodesEnum code = GlobalSettings.Instance.HepiCom.GetDeviceReport(0, ref report, deviceType);
-                    if (code == HEPI_ErrorCodesEnum._HEPI_Err_Ok)
+                    if (code == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                     {
                         deviceSerialNo = report.Description.DevSerialNum;
                         bSuccess = true;
@@ -359,7 +359,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 THEPIDeviceReport report = new THEPIDeviceReport();
                 HEPI_ErrorCodesEnum code = GlobalSettings.Instance.HepiCom.GetDeviceReport(0, ref report, deviceType);
 
-                if (code == HEPI_ErrorCodesEnum._HEPI_Err_Ok)
+                if (code == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                 {
                     newDevice.Name = UIStrings.StartView_ComModule;
                     newDevice.SerialNumber = report.Description.DevSerialNum;
@@ -375,7 +375,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 GlobalSettings.Instance.SondeInBootloaderMode = GlobalSettings.Instance.HepiCom.DeviceInBootloaderMode(port, deviceType);
                 THEPIDeviceReport report = new THEPIDeviceReport();
                 HEPI_ErrorCodesEnum code = GlobalSettings.Instance.HepiCom.GetDeviceReport(0, ref report, deviceType);
-                if (code == HEPI_ErrorCodesEnum._HEPI_Err_Ok)
+                if (code == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                 {
                     // In bootloader mode the name is not queried, and the generic Surveyor name is
                     // used instead.
@@ -402,7 +402,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 GlobalSettings.Instance.SondeInBootloaderMode = GlobalSettings.Instance.HepiCom.DeviceInBootloaderMode(port, deviceType);
                 THEPIDeviceReport report = new THEPIDeviceReport();
                 HEPI_ErrorCodesEnum code = GlobalSettings.Instance.HepiCom.GetDeviceReport(0, ref report, deviceType);
-                if (code == HEPI_ErrorCodesEnum._HEPI_Err_Ok)
+                if (code == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                 {
                     newDevice.SerialNumber = report.Description.DevSerialNum;
                     newDevice.FamilyID = report.Description.DevFamily;
@@ -430,7 +430,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                         code = GlobalSettings.Instance.HepiCom.LoadDeviceReport(port, deviceType);
                         // If the full report cannot be loaded, Components stays null for a Sonde
                         // that is not in bootloader mode.
-                        if (code == HEPI_ErrorCodesEnum._HEPI_Err_Ok)
+                        if (code == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                         {
                             newDevice.Components = new List<Component>();
 

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Garlavia.Sollerix.Viper.HEPIProtocol;
 using Garlavia.Sollerix.Zenrator.Client.Model;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
-using Garlavia.Sollerix.Zenrator.Client.Utilities;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
-using Garlavia.Sollerix.Zenrator.Model;
-using Garlavia.Sollerix.Zenrator.Utilities;
 
 namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
 {

@@ -8,7 +8,6 @@ using Garlavia.Sollerix.Zenrator.Client.Settings;
 using System.Collections;
 using System.Windows;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
-using Garlavia.Sollerix.Zenrator.Client.ViewModel.Log;
 using Garlavia.Sollerix.Zenrator.Common.HepiDataTypes;
 using MadWizard.WinUSBNet;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
@@ -364,19 +363,19 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 // ping. That direct ping throws on communication errors instead of returning a
                 // status.
                 st = BroadCastPing(port, ref deviceType, 0);
-                if (st != HEPI_ErrorCodesEnum.NO_ERROR)
+                if (st != HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                 {
                     int delay = 500;
                     Thread.Sleep(delay);
                     st = PingComModule(port);
-                    if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+                    if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                     {
                         deviceType = DeviceTypeEnum.ComModule;
                     }
                 }
                 // The sonde probe runs only for a com module that is not in bootloader mode. A
                 // module in bootloader mode is reported as a plain ComModule.
-                if ((st == HEPI_ErrorCodesEnum.NO_ERROR) && (deviceType == DeviceTypeEnum.ComModule) && !DeviceInBootloaderMode(port, deviceType, 0))
+                if ((st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR) && (deviceType == DeviceTypeEnum.ComModule) && !DeviceInBootloaderMode(port, deviceType, 0))
                 {
                     DateTime now = DateTime.Now;
                     bool bFound = false;
@@ -387,7 +386,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                     while (!bFound)
                     {
                         HEPI_ErrorCodesEnum temp_st = PingSonde(port);
-                        if (temp_st == HEPI_ErrorCodesEnum.NO_ERROR)
+                        if (temp_st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                         {
                             deviceType = DeviceTypeEnum.Sonde;
                             break;
@@ -417,7 +416,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             // count.
             CheckForCommErrors(cmd,false);
             CheckForParseErrors(cmd,false);
-            if ((st == HEPI_ErrorCodesEnum.NO_ERROR) && (cmd.ResponseStatus == (byte)Common.HepiDataTypes.HEPI_ResponseStatus.OK))
+            if ((st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR) && (cmd.ResponseStatus == (byte)Common.HepiDataTypes.HEPI_ResponseStatus.OK))
             {
                 // The reply's source address identifies what answered the broadcast: the host
                 // address means a com module, and the external-device address means a Surveyor.
@@ -433,7 +432,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                         deviceType = DeviceTypeEnum.Unknown;
                         break;
                 }
-                st = HEPI_ErrorCodesEnum.NO_ERROR;
+                st = HEPI_ErrorCodesEnum.HEPI_NO_ERROR;
             }
             return st;
         }
@@ -461,7 +460,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             if (cmd.ResponseStatus == (byte)Common.HepiDataTypes.HEPI_ResponseStatus.OK)
             {
-                st = HEPI_ErrorCodesEnum.NO_ERROR;
+                st = HEPI_ErrorCodesEnum.HEPI_NO_ERROR;
             }
             return st;
         }
@@ -489,7 +488,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             // A successful reply from any other address is treated as no Surveyor. The sentinel is
             // returned in that case.
-            if ((st == HEPI_ErrorCodesEnum.NO_ERROR) && (cmd.RxSlaveAddress != HEPI_SlaveEnum.CMD_DEVICE2EXTERNDEVICE_ADDR))
+            if ((st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR) && (cmd.RxSlaveAddress != HEPI_SlaveEnum.CMD_DEVICE2EXTERNDEVICE_ADDR))
             {
                 st = (HEPI_ErrorCodesEnum)0x7fff;
             }
@@ -516,7 +515,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
 
             // The reply must come from the host address to count as a com module. Otherwise the
             // sentinel is returned.
-            if ((st == HEPI_ErrorCodesEnum.NO_ERROR) && (cmd.RxSlaveAddress != HEPI_SlaveEnum.CMD_HOST_ADDR))
+            if ((st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR) && (cmd.RxSlaveAddress != HEPI_SlaveEnum.CMD_HOST_ADDR))
             {
                 st = (HEPI_ErrorCodesEnum)0x7fff;
             }
@@ -524,7 +523,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
 
         }
 
-        public bool DeviceInBootloaderMode(CommunicationModule port, DeviceTypeEnum deviceType, byte deviceAddress)
+        public bool DeviceInBootloaderMode(CommunicationModule port, DeviceTypeEnum deviceType, byte deviceAddress = 0)
         {
             bool bootloaderMode = false;
             // USBPort is swapped to the probed port for the duration of the command and then
@@ -552,7 +551,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 throw new ParseErrorException("Error checking if device is in bootloader mode");
             }
 
-            if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 //HEPI_ResponseStatus.OK is Zero
                 bootloaderMode = (cmd.ResponseStatus == (byte)Common.HepiDataTypes.HEPI_ResponseStatus.OK);
@@ -585,10 +584,10 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                             if (_deviceTypeTable[port.Descriptor.PathName] != null)
                             {
                                 deviceType = (DeviceTypeEnum)_deviceTypeTable[port.Descriptor.PathName];
-                                // A com module that is the link to a connected
-                                // ConductivityAndPH_1000 is reported as the Sonde, because the
-                                // cached type only records the com module.
-                                if ((deviceType == DeviceTypeEnum.ComModule) && (GlobalSettings.Instance.IsConnectedToDevice) && GlobalSettings.Instance.IsCurrentDevice && (GlobalSettings.Instance.CurrentDevice.DeviceType == CommandProtocol.DeviceTypeEnum.ConductivityAndPH_1000))
+                                // A com module that is the link to a connected sonde is
+                                // reported as the Sonde, because the cached type only records
+                                // the com module.
+                                if ((deviceType == DeviceTypeEnum.ComModule) && (GlobalSettings.Instance.IsConnectedToDevice) && GlobalSettings.Instance.IsCurrentDevice && (GlobalSettings.Instance.CurrentDevice.DeviceType == DeviceTypeEnum.Sonde))
                                 {
                                     deviceType = DeviceTypeEnum.Sonde;
                                 }
@@ -602,13 +601,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                     if (doActualCheck)
                     {
                         HEPI_ErrorCodesEnum errorCode = PingDevice(port, ref deviceType);
-                        communicating = (errorCode == HEPI_ErrorCodesEnum.NO_ERROR);
+                        communicating = (errorCode == HEPI_ErrorCodesEnum.HEPI_NO_ERROR);
                     }
                 }
                 else
                 {
                     HEPI_ErrorCodesEnum errorCode = PingDevice(port, ref deviceType);
-                    if (errorCode == HEPI_ErrorCodesEnum.NO_ERROR)
+                    if (errorCode == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                     {
                         communicating = true;
                     }
@@ -681,7 +680,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             retVal = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd);
             devReport = cmd.DeviceReportResponse;
-            if ((retVal == HEPI_ErrorCodesEnum.NO_ERROR) && GlobalSettings.Instance.IsCurrentDevice)
+            if ((retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR) && GlobalSettings.Instance.IsCurrentDevice)
             {
                 try
                 {
@@ -751,9 +750,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
         public HEPI_ErrorCodesEnum GetComponentStatus(string devName, byte devAddress, byte devIndex, byte compNum, ref TMFM_DIAG_DevCompStatDiag devCompStat)
         {
             HEPI_ErrorCodesEnum retVal = (HEPI_ErrorCodesEnum)0x7fff;
-            // Component status is queried only for a connected ConductivityAndPH_1000. Any other
-            // device returns the sentinel without contacting it.
-            if ((_currentDevice == null) || (!GlobalSettings.Instance.IsCurrentDevice) || (GlobalSettings.Instance.CurrentDevice.DeviceType != CommandProtocol.DeviceTypeEnum.ConductivityAndPH_1000))
+            // Component status is queried only for a connected sonde. Any other device returns the
+            // sentinel without contacting it.
+            if ((_currentDevice == null) || (!GlobalSettings.Instance.IsCurrentDevice) || (GlobalSettings.Instance.CurrentDevice.DeviceType != DeviceTypeEnum.Sonde))
             {
                 return retVal;
             }
@@ -812,7 +811,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             deviceName = cmd.SystemName;
             deviceSerialNo = cmd.SystemSerialNumber;
             _logger.DebugFormat("GetDeviceNameAndSerialNo. Result Name: {0} SN: {1}", cmd.SystemName, cmd.SystemSerialNumber);
-            return (retVal == HEPI_ErrorCodesEnum.NO_ERROR);
+            return (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR);
         }
 
         public HEPI_ErrorCodesEnum SetDeviceNameAndSerialNo(string deviceName, string deviceSerialNo)
@@ -827,7 +826,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 retVal = _currentDevice.ExecuteCommand(cmd, 2);
                 _logger.DebugFormat("Device name and serial number result = {0}", retVal);
                 CheckForErrorsThrows(cmd);
-                if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+                if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                 {
                     TSMSystem sys = (TSMSystem)_sysTable[USBPort.Descriptor.PathName];
                     _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
@@ -847,7 +846,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             retVal = _currentDevice.ExecuteCommand(cmd, 2);
             _logger.DebugFormat("Save date of maintenace result = {0}", retVal);
             CheckForErrorsThrows(cmd, devName);
-            if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
             }
@@ -868,7 +867,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             cmd.ParameterReport = paramRpt;
             retVal = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd);
-            if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 paramRpt = cmd.ParameterReport;
             }
@@ -910,10 +909,10 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
 
         public HEPI_ErrorCodesEnum SetupParamGroupOnSonde(List<ParameterViewModel> parameters)
         {
-            HEPI_ErrorCodesEnum retVal = HEPI_ErrorCodesEnum.NO_ERROR;
+            HEPI_ErrorCodesEnum retVal = HEPI_ErrorCodesEnum.HEPI_NO_ERROR;
             _logger.DebugFormat("SetupParamGroupOnSonde. Device Address: {0}", this.GetDeviceAddress());
             int count = parameters.Count;
-            // An empty parameter list sends no command and returns NO_ERROR.
+            // An empty parameter list sends no command and returns HEPI_NO_ERROR.
             if (count > 0)
             {
                 List<ParameterItem> ParameterIDList = new List<ParameterItem>();
@@ -946,7 +945,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
 
         public HEPI_ErrorCodesEnum GetParameterGroupValuesFromSonde(ref ushort numParams, ref THEPISysParamValRep[] paramValRep)
         {
-            HEPI_ErrorCodesEnum retVal = HEPI_ErrorCodesEnum.NO_ERROR;
+            HEPI_ErrorCodesEnum retVal = HEPI_ErrorCodesEnum.HEPI_NO_ERROR;
             SystemDeviceParameterGroupValueReportCommand cmd = new SystemDeviceParameterGroupValueReportCommand(HEPI_SlaveEnum.CMD_DEVICE_ADDR);
             retVal = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd);
@@ -1091,7 +1090,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             cmd.ServiceID = serviceID;
             retVal = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd, devName);
-            if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
             }
@@ -1100,15 +1099,15 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
 
         public HEPI_ErrorCodesEnum DisableSystem(DeviceTypeEnum deviceType)
         {
-            HEPI_ErrorCodesEnum retVal = HEPI_ErrorCodesEnum.NO_ERROR;
+            HEPI_ErrorCodesEnum retVal = HEPI_ErrorCodesEnum.HEPI_NO_ERROR;
             if (deviceType == DeviceTypeEnum.ComModule)
             {
-                return HEPI_ErrorCodesEnum.NO_ERROR;
+                return HEPI_ErrorCodesEnum.HEPI_NO_ERROR;
             }
             SystemDeviceDisableCommand cmd = new SystemDeviceDisableCommand(GetDeviceAddress(deviceType));
             retVal = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd);
-            if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
             }
@@ -1117,17 +1116,17 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
 
         public HEPI_ErrorCodesEnum EnableSystem(DeviceTypeEnum deviceType)
         {
-            HEPI_ErrorCodesEnum retVal = HEPI_ErrorCodesEnum.NO_ERROR;
+            HEPI_ErrorCodesEnum retVal = HEPI_ErrorCodesEnum.HEPI_NO_ERROR;
             if (!GlobalSettings.Instance.MinimizeCommunicationToDevice)
             {
                 if (deviceType == DeviceTypeEnum.ComModule)
                 {
-                    return HEPI_ErrorCodesEnum.NO_ERROR;
+                    return HEPI_ErrorCodesEnum.HEPI_NO_ERROR;
                 }
                 SystemDeviceEnableCommand cmd = new SystemDeviceEnableCommand(GetDeviceAddress(deviceType));
                 retVal = _currentDevice.ExecuteCommand(cmd, 2);
                 CheckForErrorsThrows(cmd);
-                if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+                if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                 {
                     _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
                 }
@@ -1147,7 +1146,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             HEPI_ErrorCodesEnum retVal = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd);
             LogCommand(cmd, null);
-            if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 systemTime = cmd.TimeStamp;
             }
@@ -1169,7 +1168,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 _logger.DebugFormat("Get system audio enabled result = {0}", status);
                 // These bounds checks keep the SetupStates index inside the number of setups the
                 // device reports for component 0.
-                if ((status == HEPI_ErrorCodesEnum.NO_ERROR) && (devReport.ComponentState != null) && (devReport.ComponentState.Length >= 1) && (devReport.ComponentState[0].NummberOfSetups >= audioSetupNum))
+                if ((status == HEPI_ErrorCodesEnum.HEPI_NO_ERROR) && (devReport.ComponentState != null) && (devReport.ComponentState.Length >= 1) && (devReport.ComponentState[0].NummberOfSetups >= audioSetupNum))
                 {
                     ushort enabled = devReport.ComponentState[0].SetupStates[audioSetupNum - 1].Inputs[0].ushortVal;
                     _logger.DebugFormat("Audio Enabled = {0}", enabled);
@@ -1319,7 +1318,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                     st = _currentDevice.ExecuteCommand(cmd, 2);
                     _logger.DebugFormat("Calibration record count result = {0}.", st);
                     CheckForErrorsThrows(cmd, component.Name);
-                    if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+                    if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                     {
                         _logger.DebugFormat("Number of records = {0}", cmd.NumberOfCalibrations);
                         _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
@@ -1359,7 +1358,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
                 _logger.DebugFormat("Get last calibration result = {0}.", st);
                 CheckForErrorsThrows(cmd, component.Name);
-                if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+                if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                 {
                     _logger.DebugFormat("Cal Number = {0}", cmd.CalibrationNumber);
                     _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
@@ -1415,7 +1414,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
                 _logger.DebugFormat("Calibration report result = {0}", st);
                 CheckForErrorsThrows(cmd, component.Name);
-                if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+                if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                 {
                     ret.CompNum = cmd.ComponentNumber;
                     ret.CalNum = cmd.CalibrationNumber;
@@ -1467,7 +1466,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 cmd.ParameterID = parameterID;
                 HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
                 CheckForErrorsThrows(cmd);
-                if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+                if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                 {
                     _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
                     ret = cmd.ParameterValue;
@@ -1486,7 +1485,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             cmd.ParameterValue = parameterValue;
             HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd);
-            if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
             }
@@ -1504,7 +1503,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd, devName);
             _logger.DebugFormat("Saving external dependency default value result = {0}", st);
-            if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
             }
@@ -1522,7 +1521,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
                 _logger.DebugFormat("Parameter value result = {0}", st);
                 CheckForErrorsThrows(cmd, devName);
-                if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+                if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                 {
                     _logger.DebugFormat("Value = {0}", cmd.ParameterValue);
                     _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
@@ -1545,7 +1544,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
             _logger.DebugFormat("Calibration step result = {0}", st);
             CheckForErrorsThrows(cmd, component.Name);
-            if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
             }
@@ -1576,7 +1575,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
             _logger.DebugFormat("Calibration step progress result = {0}", st);
             CheckForErrorsThrows(cmd, component.Name);
-            if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 calProgress = cmd.CalibrationProgress;
                 diagCode = cmd.CalibrationDiagCode;
@@ -1606,7 +1605,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
             _logger.DebugFormat("Saving calibration result = {0}", st);
             CheckForErrorsThrows(cmd, component.Name);
-            if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
             }
@@ -1622,7 +1621,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
             _logger.DebugFormat("Canceling calibration result = {0}", st);
             CheckForErrorsThrows(cmd, component.Name);
-            if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
             }
@@ -1639,7 +1638,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
             _logger.DebugFormat("Saving calibration interval result = {0}", st);
             CheckForErrorsThrows(cmd, component.Name);
-            if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
             }
@@ -1656,7 +1655,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             cmd.CalibrationStandard = standard;
             HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd, component.Name);
-            if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 ret.CalProgress = cmd.CalibrationProgress;
                 ret.DiagCode = cmd.CalibrationDiagnosticCode;
@@ -1680,7 +1679,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             cmd.ComponentNumber = component.ComponentNumber;
             HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd, component.Name);
-            if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 for (byte i = 0; i < cmd.DependencyReports.Length; i++)
                 {
@@ -1713,7 +1712,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
             _logger.DebugFormat("System external dependencies result = {0}", st);
             CheckForErrorsThrows(cmd);
-            if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 for (byte i = 0; i < cmd.NumExtDependency; i++)
                 {
@@ -1740,7 +1739,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             HEPI_ErrorCodesEnum retVal = _currentDevice.ExecuteCommand(cmd, 2);
             _logger.DebugFormat("System external dependencies result = {0}", retVal);
             CheckForErrorsThrows(cmd);
-            if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 TMFM_DED_ExtDependency extDepsRpt;
                 extDepsRpt = new TMFM_DED_ExtDependency();
@@ -1768,7 +1767,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             SystemLogTagInfoCommand cmd = new SystemLogTagInfoCommand(GetDeviceAddress());
             HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd);
-            if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 numLogFiles = cmd.LogTags;
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
@@ -1798,7 +1797,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
         public HEPI_ErrorCodesEnum GetActiveLogStatus(ref LogFile log)
         {
             
-            HEPI_ErrorCodesEnum retVal = HEPI_ErrorCodesEnum.NO_ERROR;
+            HEPI_ErrorCodesEnum retVal = HEPI_ErrorCodesEnum.HEPI_NO_ERROR;
             if (GetDeviceAddress() == HEPI_SlaveEnum.CMD_DEVICE2EXTERNDEVICE_ADDR)
             {
                 return retVal;
@@ -1810,7 +1809,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 CheckForErrorsThrows(cmd);
                 // A log whose end time is at or before the epoch is treated as no active log. In
                 // that case the status is None and no fields are copied.
-                if ((retVal == HEPI_ErrorCodesEnum.NO_ERROR) && (HEPI.Utility.GetTotalSecondsUTCFromLocalDate(cmd.EndDate) > 0))
+                if ((retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR) && (HEPI.Utility.GetTotalSecondsUTCFromLocalDate(cmd.EndDate) > 0))
                 {
                     log.NextMeasurement = cmd.NextLog;
                     log.StartDate = cmd.StartDate;
@@ -1821,15 +1820,15 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                     DateTime panelTime = GetSystemDateTime();
                     if (log.EndDate <= panelTime)
                     {
-                        log.Status = LogStatusEnum.Logging;
+                        log.Status = LogStatusEnum.FinishedLogging;
                     }
                     else if (log.StartDate > panelTime)
                     {
-                        log.Status = LogStatusEnum.Ready;
+                        log.Status = LogStatusEnum.Scheduled;
                     }
                     else
                     {
-                        log.Status = LogStatusEnum.Logging;
+                        log.Status = LogStatusEnum.CurrentlyLogging;
                     }
                 }
                 else
@@ -1852,7 +1851,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             LogCommand(cmd, null);
             // The details are copied only when the device holds a log with a real stop time.
             // Otherwise log is left unchanged.
-            if ((retVal == HEPI_ErrorCodesEnum.NO_ERROR) && (HEPI.Utility.GetTotalSecondsUTCFromLocalDate(cmd.StopTime) > 0))
+            if ((retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR) && (HEPI.Utility.GetTotalSecondsUTCFromLocalDate(cmd.StopTime) > 0))
             {
                 log.Name = cmd.LogName;
                 log.Username = cmd.UserID;
@@ -1898,7 +1897,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             cmd.log = null;
             HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd);
-            if (st == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
             }
@@ -1921,7 +1920,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             CheckForErrorsThrows(cmd);
             // Response statuses 19 (no change) and 20 (bad length) still refresh the last-contact
             // time. Neither status is the too-busy status.
-            if ((st == HEPI_ErrorCodesEnum.NO_ERROR) || (cmd.ResponseStatus == 19) || (cmd.ResponseStatus == 20))
+            if ((st == HEPI_ErrorCodesEnum.HEPI_NO_ERROR) || (cmd.ResponseStatus == 19) || (cmd.ResponseStatus == 20))
             {
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
 
@@ -1989,7 +1988,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                     cmd.BytesToRead = maxBufferSize;
                     retVal = _currentDevice.ExecuteCommand(cmd, 2);
                     CheckForErrorsThrows(cmd);
-                    if (retVal != HEPI_ErrorCodesEnum.NO_ERROR)
+                    if (retVal != HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                     {
                         // Reading stops at the first chunk that fails. Bytes already copied stay
                         // in logBuffer and the remaining bytes stay zero. The tail read below is
@@ -2009,7 +2008,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                     cmd.BytesToRead = maxBufferSize;
                     retVal = _currentDevice.ExecuteCommand(cmd, 2);
                     CheckForErrorsThrows(cmd);
-                    if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+                    if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                     {
                         Array.Copy(cmd.LogContent, 0, logBuffer, loops * maxBufferSize, remainder);
                         _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
@@ -2026,7 +2025,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             cmd.BytesToRead = bytesToRead;
             retVal = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd);
-            if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 logDataLength = cmd.DataLength;
                 // Only DataLength bytes are copied, so logContent must hold at least that many
@@ -2044,7 +2043,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             HEPI_ErrorCodesEnum result = _currentDevice.ExecuteCommand(cmd, 2);
             _logger.DebugFormat("System features result = {0}", result);
             CheckForErrorsThrows(cmd);
-            if (result == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (result == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 features = cmd.Features;
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
@@ -2060,7 +2059,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             ret = _currentDevice.ExecuteCommand(cmd, 2);
             _logger.DebugFormat("System information report result = {0}", ret);
             CheckForErrorsThrows(cmd);
-            if (ret == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (ret == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 switch (deviceType)
                 {
@@ -2086,7 +2085,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             SystemLogFileSystemAttributesCommand cmd = new SystemLogFileSystemAttributesCommand(GetDeviceAddress(deviceType));
             _logger.Debug("Get minimum buffer size from HEPI (0x23)");
             HEPI_ErrorCodesEnum st = _currentDevice.ExecuteCommand(cmd, 2);
-            if (st != HEPI_ErrorCodesEnum.NO_ERROR)
+            if (st != HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 // If the attributes command fails, 256 is returned as the transfer size. Errors
                 // are not checked here, so this method never raises a communication exception.
@@ -2143,7 +2142,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             cmd.ResetType = resetType;
             retVal = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd, component.Name);
-            if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
             }
@@ -2223,7 +2222,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             cmd.FileSizeInBytes = fileSize;
             retVal = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd, component.Name);
-            if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 pageSize = cmd.ProgramFlashPageSize;
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
@@ -2240,7 +2239,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             cmd.PageSize = pageSize;
             retVal = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd, component.Name);
-            if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 content = cmd.PageContents;
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
@@ -2257,7 +2256,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             cmd.PageContents = content;
             retVal = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd, component.Name);
-            if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
             }
@@ -2271,7 +2270,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             cmd.DeviceAddress = component.DeviceAddress;
             retVal = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd, component.Name);
-            if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 // The erase completion time is copied only on success. Otherwise the caller's
                 // delay is left unchanged.
@@ -2289,14 +2288,14 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             if (GetDeviceAddress() == HEPI_SlaveEnum.CMD_HOST_ADDR)
             {
                 GlobalSettings.Instance.UpdateGroups = true;
-                return HEPI_ErrorCodesEnum.NO_ERROR;
+                return HEPI_ErrorCodesEnum.HEPI_NO_ERROR;
             }
 
             HEPI_ErrorCodesEnum retVal = (HEPI_ErrorCodesEnum)0x7fff;
             SystemResetCommand cmd = new SystemResetCommand(GetDeviceAddress());
             retVal = _currentDevice.ExecuteCommand(cmd, 2);
             CheckForErrorsThrows(cmd);
-            if (retVal == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
             }

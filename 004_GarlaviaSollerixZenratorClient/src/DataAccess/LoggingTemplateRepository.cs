@@ -323,7 +323,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                         HandleNullValue(results["OfficeDetail"]),
                         HandleNullValue(results["LocationName"]),
                         HandleNullValue(results["LocationDetail"]),
-                        LogStatusEnum.Ready,
+                        LogStatusEnum.Scheduled,
                         im));
                 }
 

@@ -11,7 +11,6 @@ using Garlavia.Sollerix.Zenrator.Common;
 using Garlavia.Sollerix.Zenrator.Common.HepiDataTypes;
 using Garlavia.Sollerix.Zenrator.HLFFParser;
 using Garlavia.Sollerix.Zenrator.SQLiteLogAppender;
-using Garlavia.Sollerix.Zenrator.Client.DataLogger;
 using System.Windows.Controls;
 using Garlavia.Sollerix.Zenrator.Client.UserControls;
 
@@ -71,8 +70,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.Model
         public DateTime ManufactureDate { get; set; }
         public string SerialNumber { get; set; }
         public byte DeviceAddress { get; set; }
-        public HepiDataTypes.THEPISetupState[] InitialSetupState { get; set; }
-        public HepiDataTypes.THEPICalState[] InitialCalStates { get; set; }
+        public THEPISetupState[] InitialSetupState { get; set; }
+        public THEPICalState[] InitialCalStates { get; set; }
         public byte StatusBits
         {
             get
@@ -257,7 +256,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.Model
             if (StatusBits > 0)
             {
                 // The status bits are turned into a bit number before the string is looked up.
-                statusMessage = UIStrings.GetComponentStatusString(Utility.statusToBitNumber(StatusBits));
+                statusMessage = UIStrings.GetComponentStatusString(Code.Utility.statusToBitNumber(StatusBits));
             }
             return statusMessage;
         }

@@ -1,7 +1,6 @@
 using System;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.HLFFParser;
-using ReadingStabilityEnum = Garlavia.Sollerix.Zenrator.Client.Model.ReadingStability.ReadingStabilityEnum;
 
 namespace Garlavia.Sollerix.Zenrator.Client.Model
 {

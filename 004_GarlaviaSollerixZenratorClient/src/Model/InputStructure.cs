@@ -1,5 +1,4 @@
 using System;
-using Garlavia.Sollerix.Zenrator.Client.DataLogger;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Common;
 

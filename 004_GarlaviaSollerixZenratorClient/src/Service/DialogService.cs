@@ -89,13 +89,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.Service
             return owner != null && owner.IsLoaded ? owner : null;
         }
 
-        private IWin32Window OwnerHandle(object ownerViewModel)
+        private System.Windows.Forms.IWin32Window OwnerHandle(object ownerViewModel)
         {
             Window owner = FindOwnerWindow(ownerViewModel);
             return owner == null ? null : new Win32Owner(new WindowInteropHelper(owner).Handle);
         }
 
-        private class Win32Owner : IWin32Window
+        private class Win32Owner : System.Windows.Forms.IWin32Window
         {
             public Win32Owner(IntPtr handle) { Handle = handle; }
             public IntPtr Handle { get; private set; }
