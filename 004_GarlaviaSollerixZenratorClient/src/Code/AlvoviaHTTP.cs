@@ -29,9 +29,10 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
 
         protected AsyncCompletedEventHandler DownloadFileCompletedAction(string localFilePath, string localTempFilePath)
         {
+            AsyncCompletedEventHandler handler = null;
             Action<object, AsyncCompletedEventArgs> action = new Action<object, AsyncCompletedEventArgs>((object sender, AsyncCompletedEventArgs e) =>
             {
-                _client.DownloadFileCompleted -= DownloadFileCompletedAction(localFilePath, localTempFilePath);
+                _client.DownloadFileCompleted -= handler;
                 if (File.Exists(localTempFilePath))
                 {
                     if (new FileInfo(localTempFilePath).Length == 0)
@@ -48,7 +49,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
                     }
                 }
             });
-            return new AsyncCompletedEventHandler(action);
+            handler = new AsyncCompletedEventHandler(action);
+            return handler;
         }
 
         public AlvoviaHTTP(string address) : base(GlobalSettings.Instance.ClientLogger)

@@ -215,8 +215,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
       int currentOffset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours;
 
       // Hours is already an integer, so this remainder is always 0 and the low two bits stay
-      // clear. Whole hours go in bits 2-5 and bit 6 marks a negative offset. Example: UTC-5 gives
-      // (5 << 2) | 0x40 = 0x54.
+      // clear. Whole hours go in bits 2-5 and bit 7 marks a negative offset, as the log-file parser
+      // reads it. Example: UTC-5 gives (5 << 2) | 0x80 = 0x94.
       int temp = (int)(currentOffset % 0.25);
       tzID |= (byte)(temp);
 
@@ -225,9 +225,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
       tzID |= (byte)(temp);
 
       if (currentOffset < 0)
-        tzID |= (byte)(0x40);
+        tzID |= (byte)(0x80);
       else
-        tzID &= (byte)(0xBF);
+        tzID &= (byte)(0x7F);
 
       return (byte)(tzID);
     }

@@ -704,7 +704,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
         {
             HEPI_ErrorCodesEnum retVal;
             DeviceComponentStatusCommand cmd = new DeviceComponentStatusCommand(this.GetDeviceAddress());
-            _logger.DebugFormat("GetSystemStatus: Name: {0} Address: {1}", this.GetDeviceAddress());
+            _logger.DebugFormat("GetSystemStatus: Address: {0}", this.GetDeviceAddress());
             // 255 for both the device address and the component requests the overall system status
             // rather than one component's status.
             cmd.DeviceAddress = 255;
@@ -2127,7 +2127,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             // catches a non-OK status that is not flagged as an error.
             if (cmd.ResponseStatus != (byte)Common.HepiDataTypes.HEPI_ResponseStatus.OK)
             {
-                throw new ResponseStatusException("Response Status {0}", cmd.ResponseStatus);
+                throw new ResponseStatusException(string.Format("Response Status {0}", cmd.ResponseStatus), cmd.ResponseStatus);
 
             }
             return st;

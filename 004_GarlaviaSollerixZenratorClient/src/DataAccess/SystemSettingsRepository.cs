@@ -147,7 +147,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                             cmd.Parameters.Add(valParameter);
                             cmd.Parameters.Add(keyParameter);
                             
-                            valParameter.Value = val;
+                            valParameter.Value = val is bool ? val.ToString() : val; // a bool is kept as "True"/"False", which GetBoolValue reads
                             keyParameter.Value = key;
                             
                             cmd.ExecuteNonQuery();
@@ -171,7 +171,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                             cmd.Parameters.Add(valParameter);
 
                             keyParameter.Value = key;
-                            valParameter.Value = val;
+                            valParameter.Value = val is bool ? val.ToString() : val; // a bool is kept as "True"/"False", which GetBoolValue reads
 
                             cmd.ExecuteNonQuery();
                         }
