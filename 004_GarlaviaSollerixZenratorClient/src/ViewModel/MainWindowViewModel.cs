@@ -136,7 +136,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
         {
             HEPICom hepiCom = GlobalSettings.Instance.HepiCom;
             THEPISystemFeatures features = new THEPISystemFeatures();
-            if (hepiCom.GetSystemFeatures(device.DeviceType, ref features) == HEPI_ErrorCodesEnum.NO_ERROR)
+            if (hepiCom.GetSystemFeatures(device.DeviceType, ref features) == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                 GlobalSettings.Instance.SlaveFeatures = features;
             hepiCom.GetSystemInformationReport(device.DeviceType);
 
