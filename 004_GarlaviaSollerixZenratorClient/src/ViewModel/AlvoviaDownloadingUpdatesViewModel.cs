@@ -1,7 +1,6 @@
 using Chilkat;
 using Garlavia.Sollerix.Zenrator.Client.Code;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
-using Garlavia.Sollerix.Zenrator.Client.DownloadHostService;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
 using System;
 using System.ComponentModel;

@@ -1,10 +1,7 @@
 using Garlavia.Sollerix.Zenrator.Client.Settings;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
-using Garlavia.Sollerix.Zenrator.Client.LoggingSubsystem;
 using System.Windows.Controls;
 using Garlavia.Sollerix.Zenrator.Client.UserControls;
-using Garlavia.Sollerix.Zenrator.Client.CommandClient;
-using Garlavia.Sollerix.Zenrator.Client.FileLoading;
 
 
 namespace Garlavia.Sollerix.Zenrator.Client.ViewModel

@@ -90,13 +90,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
                     // Any status not listed, completed included, shows the completed text.
                     switch (CurrentLogFile.Status)
                     {
-                        case LogStatusEnum.LOG_STATUS_SCHEDULED:
+                        case LogStatusEnum.Scheduled:
                             tip = UIStrings.SondeBar_LogScheduled;
                             break;
-                        case LogStatusEnum.LOG_STATUS_ACTIVE:
+                        case LogStatusEnum.CurrentlyLogging:
                             tip = UIStrings.SondeBar_LogActive;
                             break;
-                        case LogStatusEnum.LOG_STATUS_COMPLETED:
+                        case LogStatusEnum.FinishedLogging:
                         default:
                             tip = UIStrings.SondeBar_LogCompleted;
                             break;
@@ -118,11 +118,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
                     {
                         // Scheduled logs share the active icon; only the tooltip tells the two
                         // apart.
-                        case LogStatusEnum.LOG_STATUS_SCHEDULED:
-                        case LogStatusEnum.LOG_STATUS_ACTIVE:
+                        case LogStatusEnum.Scheduled:
+                        case LogStatusEnum.CurrentlyLogging:
                             ctrl = new ActiveLogImage();
                             break;
-                        case LogStatusEnum.LOG_STATUS_COMPLETED:
+                        case LogStatusEnum.FinishedLogging:
                         default:
                             ctrl = new CompletedLogImage();
                             break;
@@ -201,7 +201,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
 
         private LogFileViewModel GetCurrentLogFile()
         {
-            LogFile log = LogFileRepository.GetCurrentLogFile();
+            Garlavia.Sollerix.HEPI.LogFile log = LogFileRepository.GetCurrentLogFile();
             if (log == null)
             {
                 return null;

@@ -39,6 +39,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
             DisplayName = UIStrings.Look_For_Updates;
             _dialogService = ServiceLocator.Resolve<IDialogService>();
             StatusMessage = UIStrings.Finding_Updates;
+            // The update checks run once, half a second after this view model is made.
+            _startupTimer = new DispatcherTimer(new TimeSpan(0, 0, 0, 0, 500), DispatcherPriority.Normal, Timer_Startup, Dispatcher.CurrentDispatcher);
         }
         public int WindowWidth
         {

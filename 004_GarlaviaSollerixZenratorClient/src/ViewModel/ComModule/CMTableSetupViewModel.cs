@@ -194,7 +194,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.ComModule
                         while (i < _setup.InputList.Count)
                         {
                             //are we finished with the set of inputs in this parameter.
-                            if(_setup.InputList[0].Value1<=0f)
+                            if(_setup.InputList[i].Value1<=0f)
                                 break;
 
                             //get the number of inputs per paramter.

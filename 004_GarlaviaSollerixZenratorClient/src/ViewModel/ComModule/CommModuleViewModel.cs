@@ -2,9 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using Garlavia.Sollerix.HEPI;
-using Garlavia.Sollerix.Zenrator.Client.Commands;
 using Garlavia.Sollerix.Zenrator.Client.Code;
-using Garlavia.Sollerix.Zenrator.Client.Common;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.DataAccess;
 using Garlavia.Sollerix.Zenrator.Client.Model;
@@ -287,7 +285,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.ComModule
                 // we've got a file... let's get it's version
                 if (!String.IsNullOrEmpty(ComModule.FirmwareFileName))
                 {
-                    ComModule.VersionOnServer = Utility.GetFWVersionFromFileName(ComModule.FirmwareFileName, ComModule.DevFamily, ComModule.DevModel);
+                    ComModule.VersionOnServer = Code.Utility.GetFWVersionFromFileName(ComModule.FirmwareFileName, ComModule.DevFamily, ComModule.DevModel);
 
                     if (ComModule.IsInBootLoader || ComModule.VersionOnServer > ComModule.Version)
                         UpdateAvailable = true;
@@ -302,7 +300,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.ComModule
             ComModule.FirmwareFileName = _http.GetFirmwareFileName(ComModule.DevFamily, ComModule.DevModel);
             if (!String.IsNullOrEmpty(ComModule.FirmwareFileName))
             {
-                ComModule.VersionOnServer = Utility.GetFWVersionFromFileName(ComModule.FirmwareFileName, ComModule.DevFamily, ComModule.DevModel);
+                ComModule.VersionOnServer = Code.Utility.GetFWVersionFromFileName(ComModule.FirmwareFileName, ComModule.DevFamily, ComModule.DevModel);
 
                 if (ComModule.IsInBootLoader || ComModule.VersionOnServer > ComModule.Version)
                     UpdateAvailable = true;

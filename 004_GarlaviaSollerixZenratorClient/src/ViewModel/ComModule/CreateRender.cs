@@ -1,6 +1,3 @@
-using Garlavia.Sollerix.Zenrator.SelvenorData.TagData;
-using SelvenorDataTypes = Garlavia.Sollerix.Zenrator.SelvenorData;
-
 namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.ComModule
 {
     public enum RenderScreenType

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using Garlavia.Sollerix.Zenrator.Client.Commands;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
 using Garlavia.Sollerix.Zenrator.Client.DataAccess;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;

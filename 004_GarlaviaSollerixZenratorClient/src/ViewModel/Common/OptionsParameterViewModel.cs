@@ -20,7 +20,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
         
         private bool _displayOnGrid = true;
 
-        public OptionsParameterViewModel(ParameterViewModel pvm) : base(GlobalSettings.Instance.SensorLogger)
+        public OptionsParameterViewModel(ParameterViewModel pvm) : base(GlobalSettings.Instance.SensorsLogger)
         {
             this.Name           = pvm.Name; 
             this.NameAndUnits   = pvm.NameAndUnits;

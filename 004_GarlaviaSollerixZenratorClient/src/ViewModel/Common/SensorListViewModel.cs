@@ -26,7 +26,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
         List<SensorViewModel> allSensorsPlusSlave;
 
         #region Constructor
-        public SensorListViewModel() : base(GlobalSettings.Instance.SensorLogger)
+        public SensorListViewModel() : base(GlobalSettings.Instance.SensorsLogger)
         {
             _sensorRepository = new ComponentRepository();
             CreateAllSensors();

@@ -6,7 +6,6 @@ using Garlavia.Sollerix.Zenrator.Client.Code;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.DataAccess;
 using Garlavia.Sollerix.Zenrator.Client.Model;
-using Garlavia.Sollerix.Zenrator.Client.ModelDataManager;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
 using Garlavia.Sollerix.Zenrator.Client.UserControls;
 using Garlavia.Sollerix.Zenrator.Common;
@@ -16,6 +15,7 @@ using System.ComponentModel;
 using System.Windows.Input;
 using System.Windows;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde;
+using Component = Garlavia.Sollerix.Zenrator.Client.Model.Component;
 
 namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
 { 
@@ -118,13 +118,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
         /// <param name="sensor"></param>
         /// <param name="isSonde"></param>
         public SensorViewModel(Component sensor, bool isSonde= true) :
-            base(GlobalSettings.Instance.SensorLogger) 
+            base(GlobalSettings.Instance.SensorsLogger) 
         {
             _sensor = sensor;
             _isSonde = isSonde;
-            // _isSonde is forced to false whenever the current device is anything other than
-            // SELVENOR, whatever the caller passed in.
-            if (GlobalSettings.Instance.IsCurrentDevice && GlobalSettings.Instance.CurrentDevice.DeviceType != DeviceTypeEnum.SELVENOR)
+            // _isSonde is forced to false whenever the current device is anything other than a
+            // sonde, whatever the caller passed in.
+            if (GlobalSettings.Instance.IsCurrentDevice && GlobalSettings.Instance.CurrentDevice.DeviceType != DeviceTypeEnum.Sonde)
             {
                 _isSonde = false;
             }

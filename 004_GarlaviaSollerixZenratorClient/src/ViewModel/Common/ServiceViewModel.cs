@@ -13,13 +13,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
     /// </summary>
     public class ServiceViewModel : ViewModelBase
     {
-        private readonly Service _service;
+        private readonly Model.Service _service;
         private RelayCommand _runServiceCmd;
 
         public ServiceViewModel(TService service, Component sensor)
             : base(GlobalSettings.Instance.SensorsLogger)
         {
-            _service = new Service(service);
+            _service = new Model.Service(service);
             DeviceName = sensor.Name;
             DeviceAddress = sensor.DeviceAddress;
             ComponentNumber = sensor.ComponentNumber;

@@ -1,12 +1,8 @@
-using Garlavia.Sollerix.Zenrator.Client.Common;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.Model;
-using Garlavia.Sollerix.Zenrator.Client.Properties;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
-using Garlavia.Windows.Zenrator.UI.SystemObjects;
-using Garlavia.Windows.Zenrator.UI.ViewModel;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -1,7 +1,4 @@
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
-using Garlavia.Sollerix.Zenrator.Client.Graph;
-using Garlavia.Sollerix.Zenrator.Client.Graph.Settings;
-using Garlavia.Sollerix.Zenrator.Client.MacroProcessor;
 using Garlavia.Sollerix.Zenrator.Client.Service;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
 using Garlavia.Sollerix.Zenrator.Client.View.LogFile;

@@ -1,4 +1,3 @@
-using Garlavia.Sollerix.Zenrator.Controls;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -176,7 +175,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
             if(id > 0)
             {
                var param = new ParameterViewModel(key);
-               if(param.AccessLevel == AccessLevel.Public)
+               if(param.AccessLevel == AccessConfiguration.UserAccess)
                {
                 
                   param.CreateAllDataPoints((List<TDataPoint>) paramsAndData[id]);
@@ -839,8 +838,26 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
          GlobalSettings.Instance.MasterViewModel.BackToSlave(CurrentDevice);
       }
 
+      /// <summary>
+      /// Prints the view that shows this log file (its table and graph).
+      /// </summary>
       public void Print()
       {
+         Code.Utility.PrintVisualElement(FindView(GlobalSettings.Instance.MainWindow));
+      }
+
+      private FrameworkElement FindView(DependencyObject parent)
+      {
+         for (int i = 0; i < System.Windows.Media.VisualTreeHelper.GetChildrenCount(parent); i++)
+         {
+            DependencyObject child = System.Windows.Media.VisualTreeHelper.GetChild(parent, i);
+            if (child is UserControl && ((UserControl)child).DataContext == this)
+               return (UserControl)child;
+            FrameworkElement found = FindView(child);
+            if (found != null)
+               return found;
+         }
+         return null;
       }
 
       public void GridViewClicked()
@@ -976,7 +993,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
 
                       // The colour depends on the position in AllParameters as well as the
                       // category, so reordering AllParameters can change line colours.
-                      AllParameters[i].LineColor = Utility.GetLineColor( AllParameters[i].Category, i );
+                      AllParameters[i].LineColor = Code.Utility.GetLineColor( AllParameters[i].Category, i );
                   }
               }
 

@@ -13,13 +13,11 @@ using Garlavia.Sollerix.HEPI;
 using Garlavia.Sollerix.Zenrator.Common.HepiDataTypes;
 using Garlavia.Sollerix.Zenrator.Client.Code;
 using Garlavia.Sollerix.Zenrator.Client.Model;
-using Garlavia.Sollerix.Zenrator.Client.Config;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Startup;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde;
 using Garlavia.Sollerix.Zenrator.Client.DataAccess;
 using Garlavia.Sollerix.Zenrator.Client.MultiThreadedBinding;
-using Garlavia.Sollerix.Zenrator.Client.ViewModel.VersionManagement;
 
 namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Startup
 {
@@ -87,7 +85,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Startup
 						startUpdateTimer = true;
 						CommunicationModule module = modules[i];
 						HEPI_ErrorCodesEnum pingResult = GlobalSettings.Instance.HepiCom.PingSonde(module, 0);
-						if(pingResult == HEPI_ErrorCodesEnum.NoResponse)
+						if(pingResult == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
 						{
 							isAttached = true;
 						}
@@ -206,7 +204,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Startup
 		{
 			get
 			{
-				string v = Utility.getVersion();
+				string v = Code.Utility.getVersion();
 				return "v " + v;
 			}
 		}
@@ -294,14 +292,14 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Startup
 			{
 				d_vm.IsConnected = false;
 			}
-			// CurrentDeviceViewModel is null when AllDevices is empty, so this line throws before
-			// the later null check is reached.
-			CurrentDeviceViewModel.IsConnected = true;
-
-			GlobalSettings.Instance.HepiCom.USBPort = CurrentDeviceViewModel.USBPort;
-
+			// With no device (AllDevices empty) the switch below throws inside the try and the
+			// start screen is restarted.
 			if (CurrentDeviceViewModel != null)
+			{
+				CurrentDeviceViewModel.IsConnected = true;
+				GlobalSettings.Instance.HepiCom.USBPort = CurrentDeviceViewModel.USBPort;
 				GlobalSettings.Instance.ConnectedDeviceType = CurrentDeviceViewModel.DeviceType;
+			}
 			try
 			{
 				switch (CurrentDeviceViewModel.DeviceType)
@@ -410,6 +408,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Startup
 
 		private void SyncToAttachedDevices()
 		{
+			// The refresh built new view models, so the ones it dropped are removed first;
+			// otherwise every refresh would list each device again.
+			foreach (DeviceViewModel dev in new List<DeviceViewModel>(_allDevices))
+			{
+				if (_deviceListVM.AllDevices.IndexOf(dev) == -1)
+					_allDevices.Remove(dev);
+			}
 			foreach (DeviceViewModel dev in _deviceListVM.AllDevices)
 			{
 				// Lookup uses IndexOf on the view model instances themselves, not on the USB path.
@@ -451,7 +456,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Startup
 						_deviceListVM.AllDevices[i].DeviceType != DeviceTypeEnum.Surveyor)
 					{
 						CommunicationModule module = modules[i];
-						HEPI_ErrorCodesEnum pingResult = HEPI_ErrorCodesEnum.Unknown;
+						HEPI_ErrorCodesEnum pingResult = HEPI_ErrorCodesEnum.UNKNOWN_ERROR;
 						try
 						{
 							pingResult = GlobalSettings.Instance.HepiCom.PingSonde(module, 0);
@@ -460,10 +465,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Startup
 						{
 							GlobalSettings.Instance.ClientLogger.ErrorFormat("Error: Couldn't determine current device status {0}", except.Message);
 						}
-						// A ping that returns NoResponse counts as a sonde being attached; any
-						// other result, including Unknown after an exception, counts as not
-						// attached.
-						bool isAttached = pingResult == HEPI_ErrorCodesEnum.NoResponse;
+						// A sonde that answers the ping counts as attached; any other result,
+						// including UNKNOWN_ERROR after an exception, counts as not attached.
+						bool isAttached = pingResult == HEPI_ErrorCodesEnum.HEPI_NO_ERROR;
 
 						// The flags were recorded by StartSondeUpdateThread by module index, so a
 						// change is only detected while the module order stays the same; indexes

@@ -1,6 +1,5 @@
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
-using LogFileGenerator;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
