@@ -8,6 +8,7 @@ using Garlavia.Sollerix.Zenrator.Client.Settings;
 using System.Collections;
 using System.Windows;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
+using Garlavia.Sollerix.Zenrator.Common;
 using Garlavia.Sollerix.Zenrator.Common.HepiDataTypes;
 using MadWizard.WinUSBNet;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
