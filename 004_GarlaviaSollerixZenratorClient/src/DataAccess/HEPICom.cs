@@ -67,7 +67,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             {
                 return null;
             }
-            return GlobalSettings.Instance.CurrentDevice.CommunicationDevice;
+            return GlobalSettings.Instance.CurrentDevice.USBPort;
         }
 
         private void SetCommunicationModule(CommunicationModule mod)
@@ -76,7 +76,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             {
                 return;
             }
-            GlobalSettings.Instance.CurrentDevice.CommunicationDevice = mod;
+            GlobalSettings.Instance.CurrentDevice.USBPort = mod;
         }
 
         public TSMSystem GetHEPISystem(CommunicationModule port)

@@ -46,14 +46,14 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
             _processWorker.DoWork += StartProcessStatusRequest;
             _processWorker.RunWorkerCompleted += _processWorker_RunWorkerCompleted;
 
-            //With a new viewModel we want to check battery immediately
-            //then continue checking it in a timer
-            CheckBattery();
-
             // Created disabled, so the first Start comes from _processWorker_RunWorkerCompleted
             // once a read has finished, and the 30-second gap is counted from that moment.
             checkBatteryTimer = new System.Windows.Threading.DispatcherTimer(new TimeSpan(0, 0, 0, CHECK_BATTERY_FREQ_SECONDS), DispatcherPriority.Normal, Timer_CheckBattery, Dispatcher.CurrentDispatcher);
             checkBatteryTimer.IsEnabled = false;
+
+            //With a new viewModel we want to check battery immediately
+            //then continue checking it in a timer (the worker reads only while the timer exists)
+            CheckBattery();
         }
 
         //when a sonde is not available we will use default constructor

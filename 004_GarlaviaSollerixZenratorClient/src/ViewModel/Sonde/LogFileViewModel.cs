@@ -354,7 +354,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                 // Names are sanitised the same way here and in the transfer loop below, so the
                 // names shown match the names saved.
                 string name = LogFileViewModel.ReplaceIllegalCharacters(log.Name);
-                saveMultipleFilesViewModel.FileNameList += Garlavia.Sollerix.HEPI.Utility.AppendHLFIfNeeded(name);
+                saveMultipleFilesViewModel.FileNameList += Code.Utility.AppendHLFIfNeeded(name);
             }
 
             if (saveMultipleFilesViewModel.SettingExists("TransferLogFilePath"))
@@ -388,7 +388,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                     {
                         TransferringLogFileViewModel transferringLogFileViewModel = new TransferringLogFileViewModel();
                             
-                        filename = Garlavia.Sollerix.HEPI.Utility.AppendHLFIfNeeded(filename);
+                        filename = Code.Utility.AppendHLFIfNeeded(filename);
                         string baseFilename = Path.GetFileNameWithoutExtension(filename);
                         // A unique name is chosen so an existing file in the folder is never
                         // overwritten.
@@ -447,9 +447,10 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                     return;
                 }
 
-                baseFilename = Garlavia.Sollerix.HEPI.Utility.AppendHLFIfNeeded(baseFilename);
-                // The unique name is built from the name without extension plus the log extension.
-                baseFilename = Code.Utility.GetUniqueFileName(folderPath, fileName, LogFileViewModel.LogExt);
+                baseFilename = Code.Utility.AppendHLFIfNeeded(baseFilename);
+                // The unique name is built from the name with ".hlf" appended, without that
+                // extension, plus the log extension.
+                baseFilename = Code.Utility.GetUniqueFileName(folderPath, Path.GetFileNameWithoutExtension(baseFilename), LogFileViewModel.LogExt);
                 full_path = Path.Combine(folderPath, baseFilename);
                 GlobalSettings.Instance.HepiCom.DisableSystem(GlobalSettings.Instance.CurrentDevice.DeviceType);
                 transferringLogFileViewModel.TransferLogFile(log, full_path);

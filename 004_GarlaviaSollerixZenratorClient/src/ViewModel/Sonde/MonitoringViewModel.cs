@@ -56,7 +56,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
 
         protected byte[] BOM;
 
-        public event EventHandler ViewOptionsChanged;
+        // A field, not an event, so that RealtimeViewModel can raise it.
+        public EventHandler ViewOptionsChanged;
 
         public event EventHandler DataChanged;
 
