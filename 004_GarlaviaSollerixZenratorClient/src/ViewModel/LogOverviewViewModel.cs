@@ -7,8 +7,7 @@ using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.DataAccess;
 using Garlavia.Sollerix.Zenrator.Client.Model;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
-using Garlavia.Sollerix.Zenrator.Client.UserControls.Device;
-using Garlavia.Sollerix.Zenrator.Client.UserControls.Images;
+using Garlavia.Sollerix.Zenrator.Client.UserControls;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde;
 
 namespace Garlavia.Sollerix.Zenrator.Client.ViewModel

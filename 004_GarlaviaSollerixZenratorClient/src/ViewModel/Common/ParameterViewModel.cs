@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using Garlavia.Sollerix.Zenrator.Client.DataAccess;
 using Garlavia.Sollerix.Zenrator.Client.Model;
@@ -28,7 +29,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
         private bool _showSymbol;
         private bool _isSelected;
         private System.Drawing.Color _lineColor;
-        private List<DataPoint> _allDataPoints = new List<DataPoint>();
+        private ObservableCollection<DataPoint> _allDataPoints = new ObservableCollection<DataPoint>();
         private StabilityCheck _realtimeCheck;
         private StabilityCheck _depthProfileCheck;
         private bool _checksLoaded;
@@ -212,7 +213,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
 
         #region Data
 
-        public List<DataPoint> AllDataPoints
+        public ObservableCollection<DataPoint> AllDataPoints
         {
             get { return _allDataPoints; }
         }
@@ -229,13 +230,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
 
         public void CreateAllDataPoints(List<TDataPoint> dataPoints)
         {
-            _allDataPoints = dataPoints.Select(dp => DataPoint.CreateDataPoint(dp)).ToList();
+            _allDataPoints = new ObservableCollection<DataPoint>(dataPoints.Select(dp => DataPoint.CreateDataPoint(dp)));
             LatestDataPoint = _allDataPoints.LastOrDefault();
         }
 
         public void ClearData()
         {
-            _allDataPoints = new List<DataPoint>();
+            _allDataPoints = new ObservableCollection<DataPoint>();
             LatestDataPoint = null;
         }
 

@@ -3,7 +3,6 @@ using Garlavia.Sollerix.Zenrator.Client.Model;
 using Garlavia.Sollerix.Zenrator.Client.DataAccess;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
 using Garlavia.Sollerix.Zenrator.HLFFParser;
-using Garlavia.Sollerix.Zenrator.Client.UserControls.Device;
 using System.Windows;
 
 namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
