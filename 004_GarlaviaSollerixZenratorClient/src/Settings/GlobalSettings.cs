@@ -122,8 +122,17 @@ namespace Garlavia.Sollerix.Zenrator.Client.Settings
         public string HcffFilePath { get; set; }
         #endregion
 
+        // The two WPF-typed members are kept in object fields: a field's type is loaded with its
+        // class, and the tests run GlobalSettings under Mono, which has no WPF.
+        private object _mainWindow;
+        private object _exportParamsListView;
+
         #region Main window
-        public Window MainWindow { get; set; }
+        public Window MainWindow
+        {
+            get { return (Window)_mainWindow; }
+            set { _mainWindow = value; }
+        }
         public MainWindowViewModel MasterViewModel { get; set; }
         public SystemUpdateViewModel SystemUpdateVM { get; set; }
         #endregion
@@ -173,7 +182,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.Settings
         public bool CurrentLogChanged { get; set; }
         public string LogFilePath { get; set; }
         public List<ParameterViewModel> ExportParameters { get; set; }
-        public System.Windows.Controls.ListView ExportParamsListView { get; set; }
+        public System.Windows.Controls.ListView ExportParamsListView
+        {
+            get { return (System.Windows.Controls.ListView)_exportParamsListView; }
+            set { _exportParamsListView = value; }
+        }
         public List<MergedParameters> AllMergedParameters { get; set; }
         #endregion
 
