@@ -1,4 +1,3 @@
-using Garlavia.Sollerix.Zenrator.Client.Common;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.DataAccess;
 using Garlavia.Sollerix.Zenrator.Client.Model;

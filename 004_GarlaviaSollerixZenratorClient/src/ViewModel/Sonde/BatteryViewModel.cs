@@ -6,12 +6,7 @@ using System.Windows;
 using System.Windows.Threading;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.Converters;
-using Garlavia.Sollerix.Zenrator.Client.Globals.BugFixing;
 using Garlavia.Sollerix.Zenrator.Client.UserControls;
-using Garlavia.Sollerix.Zenrator.DataUplink.Database;
-using Garlavia.Sollerix.Zenrator.Client.UserControls.Images;
-using HEPILib.Packets;
-using Garlavia.Sollerix.Zenrator.SondePackets.CustomPackets;
 using System.ComponentModel;
 
 namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde

@@ -1055,8 +1055,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
         }
         public void SetStep(byte step)
         {
-            // Throws if no handler is subscribed to StepChanged.
-            StepChanged(this, new StepClickedEventArg(step));
+            EventHandler<StepClickedEventArg> handler = StepChanged;
+            if (handler != null)
+            {
+                handler(this, new StepClickedEventArg(step));
+            }
         }
 
         public void CaptureData()
@@ -1119,9 +1122,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
 
         public bool StandardInRange()
         {
-            // Standard != NaN is always true, because NaN compares unequal to everything. A NaN
-            // standard is rejected only by the range comparisons.
-            return ((Standard != float.NaN) && (Standard >= this.ParentWorkSpace.CurrentStep.InputMinimum && Standard <= this.ParentWorkSpace.CurrentStep.InputMaximum));
+            return (!float.IsNaN(Standard) && (Standard >= this.ParentWorkSpace.CurrentStep.InputMinimum && Standard <= this.ParentWorkSpace.CurrentStep.InputMaximum));
         }
         # endregion
 
@@ -1144,7 +1145,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
 
                 HEPI_ErrorCodesEnum status = GlobalSettings.Instance.HepiCom.DeviceCalibrationStep(_sensor.Sensor, _calibration.CalNumber, CurrentStep, Standard);
 
-                if (status != HEPI_ErrorCodesEnum.eeNoError)
+                if (status != HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                 {
                     ParentWorkSpace.CurrentState = CalibratingState.Failed;
                     ParentWorkSpace.NextState();                   
@@ -1304,9 +1305,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                     for (int i = 0; i < _calibration.StepCount; i++)
                     {
                         float standard = 0;
-                        // The bounds exclude the last element of both lists, so the final step's
-                        // standard is never copied into PreviousInputs.
-                        if (i < _calibration.PreviousInputs.Count-1 && i < CalibrationResults.Count-1)
+                        if (i < _calibration.PreviousInputs.Count && i < CalibrationResults.Count)
                         {
                             if (float.TryParse(CalibrationResults[i].Standard, NumberStyles.AllowDecimalPoint, CultureInfo.CurrentCulture, out standard))
                             {
@@ -1563,7 +1562,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
 
             HEPI_ErrorCodesEnum status = GlobalSettings.Instance.HepiCom.SetupParamGroupOnSonde(secondaryParams);
 
-            if (status != HEPI_ErrorCodesEnum.eeNoError)
+            if (status != HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 throw new Exception("Could not create Secondary Group Setup for Direct data");
             }
@@ -1666,7 +1665,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
 
             HEPI_ErrorCodesEnum status = GlobalSettings.Instance.HepiCom.SetupParamIDGroupOnSlave(parameterIdList);
 
-            if (status != HEPI_ErrorCodesEnum.eeNoError)
+            if (status != HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
             {
                 throw new Exception("Could not create Secondary Group Setup for System Data");
             }

@@ -1,7 +1,6 @@
 using System.Windows.Input;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.DataAccess;
-using Garlavia.Sollerix.Zenrator.Client.Model.AppSQliteClasses;
 using Garlavia.Sollerix.Zenrator.Client.Service;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
 using Garlavia.Sollerix.Zenrator.Client.View.Common;

@@ -336,11 +336,14 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                 throw new InvalidOperationException("Unable to save");
             }
 
-            // Only a template not yet in the repository is added; an existing one was already
-            // edited in place through the properties.
+            // A template not yet in the repository is added; an edited one is written back.
             if (IsNewTemplate)
             {
                 _templateRepository.AddTemplate(_template);
+            }
+            else
+            {
+                _templateRepository.EditTemplate(_template);
             }
 
             // Raised so the title is re-read after the template may have moved from new to

@@ -8,10 +8,8 @@ using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
 using Garlavia.Sollerix.Zenrator.Common;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using System.Windows;
-using Garlavia.Sollerix.Zenrator.Client.Commands;
 using Garlavia.Sollerix.Zenrator.Client.UserControls;
-using DeviceApp = Garlavia.Sollerix.Zenrator.Device.Application;
-using DeviceCommon = Garlavia.Sollerix.Zenrator.Device.Common;
+using Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde.UpdateFirmware;
 
 namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
 {

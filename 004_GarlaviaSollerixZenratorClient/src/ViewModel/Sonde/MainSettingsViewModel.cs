@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Garlavia.Sollerix.Zenrator.Client.UserControls;
 using log4net;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
-using Garlavia.Sollerix.Zenrator.Common.Extensions;
 using Garlavia.Sollerix.Zenrator.Common;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using System.Net;

@@ -5,10 +5,8 @@ using System.ComponentModel;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows;
-using Garlavia.Sollerix.Zenrator.Client.Model.Calibration;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
 using Garlavia.Sollerix.Zenrator.Client.Service;
-using Selvenor.Comm;
 using Garlavia.Sollerix.Zenrator.Client.View.Common;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
@@ -16,7 +14,6 @@ using Garlavia.Sollerix.Zenrator.Common;
 using Garlavia.Sollerix.Zenrator.Client.UserControls;
 using Garlavia.Sollerix.Zenrator.Common.HepiDataTypes;
 using Garlavia.Sollerix.Zenrator.Client.Model;
-using Garlavia.Sollerix.Zenrator.Client.Calib;
 
 namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
 {

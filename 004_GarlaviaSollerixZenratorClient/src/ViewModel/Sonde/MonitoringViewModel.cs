@@ -4,12 +4,8 @@ using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.DataAccess;
 using Garlavia.Sollerix.Zenrator.Client.Model;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
-using Garlavia.Sollerix.Zenrator.Client.ViewModel.AuxView;
-using Garlavia.Sollerix.Zenrator.Client.ViewModel.Calibration;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
-using Garlavia.Sollerix.Zenrator.Client.ViewModel.DataView;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile;
-using Garlavia.Sollerix.Zenrator.Common.ConfigData;
 using Garlavia.Sollerix.Zenrator.Common.HepiDataTypes;
 using System;
 using System.Collections.Generic;
@@ -484,8 +480,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
             set
             {
                 this._isDepthProfileWithinWindow = value;
-                this.OnPropertyChanged("IsDepthProfileStable");
-                this.OnPropertyChanged("StabilityDepthProfileString");
+                this.OnPropertyChanged("IsDepthProfeilWithinWindow");
             }
         }
 
@@ -1050,7 +1045,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
             }
 
             HEPI_ErrorCodesEnum HepiErrorCode = GlobalSettings.Instance.HepiCom.SetupParamIDGroupOnSlave(params_id);
-            return (HepiErrorCode == HEPI_ErrorCodesEnum.NO_HEPI_ERROR);
+            return (HepiErrorCode == HEPI_ErrorCodesEnum.HEPI_NO_ERROR);
         }
 
         /// <summary>

@@ -6,9 +6,7 @@ using System.Windows.Threading;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
 using Garlavia.Sollerix.Zenrator.Client.UserControls;
-using CC=Garlavia.Sollerix.Zenrator.Client.CommandClient;
 using Garlavia.Sollerix.Zenrator.Client.Model;
-using Garlavia.Sollerix.Zenrator.Client.LoggingSubsystem;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
 
 namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde

@@ -1,9 +1,6 @@
 using System.Windows.Threading;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.Model;
-using Garlavia.Sollerix.Zenrator.Client.MonitoringData;
-using Garlavia.Sollerix.Zenrator.Client.TransportLayer;
-using Garlavia.Sollerix.Zenrator.Common.Protocols.MTS.Constants;
 
 using Garlavia.Sollerix.Zenrator.Client.Settings;
 

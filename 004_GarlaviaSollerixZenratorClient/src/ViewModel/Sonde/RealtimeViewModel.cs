@@ -6,13 +6,11 @@ using System.Windows.Input;
 
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.DataAccess;
-using Garlavia.Sollerix.Zenrator.Client.DataModel;
 using Garlavia.Sollerix.Zenrator.Client.Service;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
 using Garlavia.Sollerix.Zenrator.Client.View;
 using Garlavia.Sollerix.Zenrator.Client.View.Common;
 using Garlavia.Sollerix.Zenrator.Client.View.Sonde;
-using Garlavia.Sollerix.Zenrator.Client.View.Sonde.Utility;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
 
 namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde

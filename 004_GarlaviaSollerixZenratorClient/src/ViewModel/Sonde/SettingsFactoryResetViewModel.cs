@@ -1,11 +1,11 @@
 using Garlavia.Sollerix.Zenrator.Client.Settings;
-using Garlavia.Sollerix.Zenrator.Client.Model.AppSQliteClasses;
 using System.Windows.Input;
 using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using System.Windows;
 using Garlavia.Sollerix.Zenrator.Client.Service;
 using Garlavia.Sollerix.Zenrator.Client.View.Common;
 using log4net;
+using Garlavia.Sollerix.Zenrator.Common.HepiDataTypes;
 
 
 
@@ -50,6 +50,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
             if (confirmationDialog.ShowDialog<PopupWindowView>(GlobalSettings.Instance.MasterViewModel, factoryResetConfirmationViewModel).Value)
             {
                 Logger.Debug("We are doing a factory reset now");
+                GlobalSettings.Instance.HepiCom.ResetDevice(GlobalSettings.Instance.SensorsList.Slave.Sensor,
+                    GlobalSettings.Instance.CurrentDevice.DeviceType, ResetEnum.FactoryReset);
             }
             else
             {
