@@ -61,6 +61,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.ComModule
             // Set after the global slot is updated and before the header notifications, so
             // bindings read a built module.
             this.ComModule = BuildComModule(device);
+            // Enables the firmware update command when the server has a newer firmware.
+            CheckForFirmwareUpdate();
 
             OnPropertyChanged("CommHeaderVisibility");
             OnPropertyChanged("CommHeaderFromSondeVisibility"); 
