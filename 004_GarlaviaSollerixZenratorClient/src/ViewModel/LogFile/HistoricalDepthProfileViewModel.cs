@@ -130,7 +130,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
                 else
                 {
                     // need to turn the grid off
-                    Pesgo1.PeGrid.LineControl = Gigasoft.ProEssentials.Enums.GridLineControl.None;
+                    Pesgo1.PeGrid.LineControl = Gigasoft.ProEssentials.Enums.GridLineControl.Neither;
                 }
                 Pesgo1.Refresh();
                 OnPropertyChanged("ShowGrid");
@@ -199,7 +199,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
                     return Gigasoft.ProEssentials.Enums.GridLineControl.Both;
                 } 
                 // dont show grid
-                return Gigasoft.ProEssentials.Enums.GridLineControl.None;
+                return Gigasoft.ProEssentials.Enums.GridLineControl.Neither;
             }
         }
         
@@ -215,11 +215,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
                     case MonitoringViewModel.LineThicknessEnum.ThinSolid:
                         return Gigasoft.ProEssentials.Enums.LineType.ThinSolid;
                     case MonitoringViewModel.LineThicknessEnum.MediumThinSolid:
-                        return Gigasoft.ProEssentials.Enums.LineType.MedThinSolid;
+                        return Gigasoft.ProEssentials.Enums.LineType.MediumThinSolid;
                     case MonitoringViewModel.LineThicknessEnum.MediumSolid:
                         return Gigasoft.ProEssentials.Enums.LineType.MediumSolid;
                     case MonitoringViewModel.LineThicknessEnum.MediumThickSolid:
-                        return Gigasoft.ProEssentials.Enums.LineType.MedThickSolid;
+                        return Gigasoft.ProEssentials.Enums.LineType.MediumThickSolid;
                     case MonitoringViewModel.LineThicknessEnum.ThickSolid:
                         return Gigasoft.ProEssentials.Enums.LineType.ThickSolid;
                 }
@@ -384,7 +384,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
                     Pesgo1.PeGrid.Option.ShowXAxis = Gigasoft.ProEssentials.Enums.ShowAxis.Axis1;
                 Pesgo1.PeGrid.Option.ShowTXAxis = Gigasoft.ProEssentials.Enums.ShowAxis.Axis1;
                 Pesgo1.PeGrid.Option.YearMonthDayPrompt = Gigasoft.ProEssentials.Enums.YearMonthDayPrompt.NeverShow;
-                Pesgo1.PeGrid.LineControl = Gigasoft.ProEssentials.Enums.GridLineControl.None;
+                Pesgo1.PeGrid.LineControl = Gigasoft.ProEssentials.Enums.GridLineControl.Neither;
 
                 for (int i = 0; i < Parameters.Count; i++)
                     Pesgo1.PeString.SubsetLabels[i] = Parameters[i].Name + " - " + Parameters[i].Units;
@@ -410,7 +410,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
                 Pesgo1.PeData.Y[0, 3] = 0F;
                 Pesgo1.PeData.X[0, 3] = -999F;
 
-                Pesgo1.PeGrid.Configure.ManualScaleControlY = Gigasoft.ProEssentials.Enums.ManualScaleControl.MinMax;
+                Pesgo1.PeGrid.Configure.ManualScaleControlY = Gigasoft.ProEssentials.Enums.ManualScaleControl.MinAndMax;
                 // MaxDepth is positive and depths are plotted as negatives, so the Y axis runs
                 // from -MaxDepth up to 0. With InvertedYAxis set, 0 is drawn at the top.
                 // AddLogData may later tighten this to the deepest reading.
@@ -425,23 +425,23 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
                 {
                     if (Parameters.Count == 1)
                     {
-                        Pesgo1.PeGrid.Configure.ManualScaleControlX = Gigasoft.ProEssentials.Enums.ManualScaleControl.MinMax;
+                        Pesgo1.PeGrid.Configure.ManualScaleControlX = Gigasoft.ProEssentials.Enums.ManualScaleControl.MinAndMax;
                         Pesgo1.PeGrid.Configure.ManualMinX = Parameters[0].MinYScale;
                         Pesgo1.PeGrid.Configure.ManualMaxX = Parameters[0].MaxYScale;
 
-                        Pesgo1.PeGrid.Configure.ManualScaleControlTX = Gigasoft.ProEssentials.Enums.ManualScaleControl.MinMax;
+                        Pesgo1.PeGrid.Configure.ManualScaleControlTX = Gigasoft.ProEssentials.Enums.ManualScaleControl.MinAndMax;
                         Pesgo1.PeGrid.Configure.ManualMinTX = Parameters[0].MinYScale;
                         Pesgo1.PeGrid.Configure.ManualMaxTX = Parameters[0].MaxYScale;
                     }
                     else if (i == 0)
                     {
-                        Pesgo1.PeGrid.Configure.ManualScaleControlTX = Gigasoft.ProEssentials.Enums.ManualScaleControl.MinMax;
+                        Pesgo1.PeGrid.Configure.ManualScaleControlTX = Gigasoft.ProEssentials.Enums.ManualScaleControl.MinAndMax;
                         Pesgo1.PeGrid.Configure.ManualMinTX = Parameters[0].MinYScale;
                         Pesgo1.PeGrid.Configure.ManualMaxTX = Parameters[0].MaxYScale;
                     }
                     else if (i == 1)
                     {
-                        Pesgo1.PeGrid.Configure.ManualScaleControlX = Gigasoft.ProEssentials.Enums.ManualScaleControl.MinMax;
+                        Pesgo1.PeGrid.Configure.ManualScaleControlX = Gigasoft.ProEssentials.Enums.ManualScaleControl.MinAndMax;
                         Pesgo1.PeGrid.Configure.ManualMinX = Parameters[1].MinYScale;
                         Pesgo1.PeGrid.Configure.ManualMaxX = Parameters[1].MaxYScale;
                     }
@@ -469,7 +469,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
                     // GraphLineThickness, the result is the same either way.
                     switch (Pesgo1.PeLegend.SubsetLineTypes[i])
                     {
-                        case Gigasoft.ProEssentials.Enums.LineType.MedThickSolid:
+                        case Gigasoft.ProEssentials.Enums.LineType.MediumThickSolid:
                         case Gigasoft.ProEssentials.Enums.LineType.ThickSolid:
                             Pesgo1.PePlot.PointSize = Gigasoft.ProEssentials.Enums.PointSize.Large;
                             break;
@@ -519,22 +519,22 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
                     {
                         Pesgo1.PePlot.TXAxisComparisonSubsets = 2;
                         Pesgo1.PeGrid.WorkingAxis = 0;
-                        // Extra axes are added with no labels, no tick marks and an AxisNone
+                        // Extra axes are added with no labels, no tick marks and a NoAxis
                         // display. They only provide a scale and a colour for parameters 2 to 5.
-                        Pesgo1.PeFunction.SetExtraAxisTX((float)(Parameters[2].MinYScale), (float)(Parameters[2].MaxYScale), "", 0F, 0F, "", Gigasoft.ProEssentials.Enums.ShowAxis.AxisNone, Gigasoft.ProEssentials.Enums.ShowTickMarks.None, false, false, Parameters[2].LineColor);
+                        Pesgo1.PeFunction.SetExtraAxisTX((float)(Parameters[2].MinYScale), (float)(Parameters[2].MaxYScale), "", 0F, 0F, "", Gigasoft.ProEssentials.Enums.ShowAxis.NoAxis, Gigasoft.ProEssentials.Enums.ShowTickMarks.ShowNone, false, false, Parameters[2].LineColor);
                         if (Parameters.Count > 3)
                         {
                             Pesgo1.PePlot.TXAxisComparisonSubsets = 3;
-                            Pesgo1.PeFunction.SetExtraAxisX((float)(Parameters[3].MinYScale), (float)(Parameters[3].MaxYScale), "", 0F, 0F, "", Gigasoft.ProEssentials.Enums.ShowAxis.AxisNone, Gigasoft.ProEssentials.Enums.ShowTickMarks.None, false, false, Parameters[3].LineColor);
+                            Pesgo1.PeFunction.SetExtraAxisX((float)(Parameters[3].MinYScale), (float)(Parameters[3].MaxYScale), "", 0F, 0F, "", Gigasoft.ProEssentials.Enums.ShowAxis.NoAxis, Gigasoft.ProEssentials.Enums.ShowTickMarks.ShowNone, false, false, Parameters[3].LineColor);
                             if (Parameters.Count > 4)
                             {
                                 Pesgo1.PePlot.TXAxisComparisonSubsets = 4;
                                 Pesgo1.PeGrid.WorkingAxis = 1;// setting the yaxis controls the top of the graph
-                                Pesgo1.PeFunction.SetExtraAxisTX((float)(Parameters[4].MinYScale), (float)(Parameters[4].MaxYScale), "", 0F, 0F, "", Gigasoft.ProEssentials.Enums.ShowAxis.AxisNone, Gigasoft.ProEssentials.Enums.ShowTickMarks.None, false, false, Parameters[4].LineColor);
+                                Pesgo1.PeFunction.SetExtraAxisTX((float)(Parameters[4].MinYScale), (float)(Parameters[4].MaxYScale), "", 0F, 0F, "", Gigasoft.ProEssentials.Enums.ShowAxis.NoAxis, Gigasoft.ProEssentials.Enums.ShowTickMarks.ShowNone, false, false, Parameters[4].LineColor);
                                 if (Parameters.Count > 5)
                                 {
                                     Pesgo1.PePlot.TXAxisComparisonSubsets = 5;
-                                    Pesgo1.PeFunction.SetExtraAxisX((float)(Parameters[5].MinYScale), (float)(Parameters[5].MaxYScale), "", 0F, 0F, "", Gigasoft.ProEssentials.Enums.ShowAxis.AxisNone, Gigasoft.ProEssentials.Enums.ShowTickMarks.None, false, false, Parameters[5].LineColor);
+                                    Pesgo1.PeFunction.SetExtraAxisX((float)(Parameters[5].MinYScale), (float)(Parameters[5].MaxYScale), "", 0F, 0F, "", Gigasoft.ProEssentials.Enums.ShowAxis.NoAxis, Gigasoft.ProEssentials.Enums.ShowTickMarks.ShowNone, false, false, Parameters[5].LineColor);
                                 }
                             }
                         }
@@ -732,7 +732,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
             string labelText = "";
 
             // data point
-            if (data.Type == Gigasoft.ProEssentials.Enums.HotSpotType.Data)
+            if (data.Type == Gigasoft.ProEssentials.Enums.HotSpotType.DataPoint)
             {
                 labelText = (Pesgo1.PeData.Y[xCoord, yCoord] * -1).ToString() + " \n" + Parameters[xCoord].Name + " " + UnscaleData(Pesgo1.PeData.X[xCoord, yCoord], xCoord).ToString() + " " + Parameters[xCoord].Units;
 
