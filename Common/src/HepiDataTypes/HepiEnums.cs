@@ -47,6 +47,19 @@ namespace Garlavia.Sollerix.Zenrator.Common.HepiDataTypes
         FactoryReset = 2
     }
 
+    /// <summary>Device family byte of a device report (Description.DevFamily) that the client tells apart.</summary>
+    public enum DevFamilyEnum : byte
+    {
+        MiniSonde = 2
+    }
+
+    /// <summary>Device model byte of a device report (Description.DevModel) that the client tells apart; a Zenrator
+    /// has no hub whose component status could be read.</summary>
+    public enum DevModelEnum : byte
+    {
+        Zenrator = 2
+    }
+
     /// <summary>Command ids of the device (0x80 and up) commands.</summary>
     public enum HEPI_CmdId_Enum : byte
     {

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Threading;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
+using Garlavia.Sollerix.Zenrator.Common.HepiDataTypes;
 
 namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
 {
