@@ -243,7 +243,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
 
         public ICommand LogFileTemplatesCmd
         {
-            get { return _logFileTemplatesCmd ?? (_logFileTemplatesCmd = new RelayCommand(param => ShowMenuDialog(new AllLogFileTemplatesViewModel(new LoggingTemplateRepository())))); }
+            get { return _logFileTemplatesCmd ?? (_logFileTemplatesCmd = new RelayCommand(param => ShowMenuDialog(new AllLogFileTemplatesViewModel(new LoggingTemplateRepository(GlobalSettings.Instance.DefaultConnectionString))))); }
         }
 
         public ICommand PreferencesCmd
