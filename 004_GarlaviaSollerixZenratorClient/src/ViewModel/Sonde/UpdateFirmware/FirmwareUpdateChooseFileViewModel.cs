@@ -54,6 +54,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde.UpdateFirmware
                 _firmwareFilePath = value;
                 OnPropertyChanged("FirmwareFilePath");
                 OnPropertyChanged("FileMatchesSensor");
+                OnPropertyChanged("FileErrorMessage");
             }
         }
 
@@ -98,7 +99,6 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde.UpdateFirmware
                 if (dialog.ShowDialog() == Forms.DialogResult.OK)
                 {
                     FirmwareFilePath = dialog.FileName;
-                    OnPropertyChanged("FileErrorMessage");
                 }
             }
         }
