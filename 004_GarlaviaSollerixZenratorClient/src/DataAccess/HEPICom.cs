@@ -201,7 +201,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
 
                 if (popup)
                 {
-                    GlobalSettings.Instance.MainWindow.Dispatcher.Invoke(new Action(() => MainWindowViewModel.ShowBlockingPopupMessage(ExceptionTypes.Error, title, cmd.CommErrorDescription) ));
+                    ShowErrorPopup(title, cmd.CommErrorDescription);
                 }
             }
             return cmd.CommError;
@@ -228,10 +228,20 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
 
                 if (popup)
                 {
-                    GlobalSettings.Instance.MainWindow.Dispatcher.Invoke(new Action(() => MainWindowViewModel.ShowBlockingPopupMessage(ExceptionTypes.Error, title, cmd.ParseErrorDescription)));
+                    ShowErrorPopup(title, cmd.ParseErrorDescription);
                 }
             }
             return cmd.ParseError;
+        }
+
+        /// <summary>
+        /// Shows an error popup on the main window's thread. It is a method of its own, not
+        /// inlined, so that the checks above compile without WPF (the tests run them under Mono).
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void ShowErrorPopup(string title, string message)
+        {
+            GlobalSettings.Instance.MainWindow.Dispatcher.Invoke(new Action(() => MainWindowViewModel.ShowBlockingPopupMessage(ExceptionTypes.Error, title, message)));
         }
 
         private void ReturnToStartScreen()
@@ -291,7 +301,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
 
                     if (popup)
                     {
-                        GlobalSettings.Instance.MainWindow.Dispatcher.Invoke(new Action(() => MainWindowViewModel.ShowBlockingPopupMessage(ExceptionTypes.Error, title, errorDescription)));
+                        ShowErrorPopup(title, errorDescription);
                     }
                     else
                     {
