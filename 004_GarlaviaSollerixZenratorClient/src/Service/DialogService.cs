@@ -13,7 +13,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.Service
 {
     /// <summary>
     /// Shows dialogs for view models. The owner of a dialog is the window of the registered view
-    /// whose DataContext is the owner view model, else the application's main window. A dialog
+    /// whose DataContext is the owner view model, else the open window that shows the owner view
+    /// model, else the active window, else the application's main window. A dialog
     /// view model's OkCommand is set to close its window with the result true, when CanOk allows.
     /// </summary>
     public class DialogService : IDialogService
@@ -85,7 +86,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.Service
             FrameworkElement view = _views.FirstOrDefault(v => v.DataContext == ownerViewModel);
             Window owner = view == null ? null : (view as Window ?? Window.GetWindow(view));
             if (owner == null && System.Windows.Application.Current != null)
-                owner = System.Windows.Application.Current.MainWindow;
+            {
+                // An open dialog shows its view model as its DataContext; else the active window.
+                IEnumerable<Window> windows = System.Windows.Application.Current.Windows.OfType<Window>();
+                owner = windows.FirstOrDefault(w => w.DataContext == ownerViewModel && w.IsLoaded)
+                    ?? windows.FirstOrDefault(w => w.IsActive)
+                    ?? System.Windows.Application.Current.MainWindow;
+            }
             return owner != null && owner.IsLoaded ? owner : null;
         }
 
