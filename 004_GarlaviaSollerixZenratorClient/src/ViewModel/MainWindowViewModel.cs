@@ -30,7 +30,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
         private readonly IDialogService _dialogService;
         private RelayCommand _disconnectDeviceCmd;
         private RelayCommand _aboutCmd, _usersCmd, _officesCmd, _locationsCmd, _templatesCmd, _logFileTemplatesCmd;
-        private RelayCommand _preferencesCmd, _systemUpdateCmd, _installUpdateZipCmd, _exitCmd;
+        private RelayCommand _preferencesCmd, _systemUpdateCmd, _installUpdateZipCmd, _exitCmd, _stabilityCheckCmd;
 
         public MainWindowViewModel()
             : base(GlobalSettings.Instance.ClientLogger)
@@ -246,6 +246,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
             get { return _logFileTemplatesCmd ?? (_logFileTemplatesCmd = new RelayCommand(param => ShowMenuDialog(new AllLogFileTemplatesViewModel(new LoggingTemplateRepository(GlobalSettings.Instance.DefaultConnectionString))))); }
         }
 
+        public ICommand StabilityCheckCmd
+        {
+            get { return _stabilityCheckCmd ?? (_stabilityCheckCmd = new RelayCommand(param => ShowStabilityCheck())); }
+        }
+
         public ICommand PreferencesCmd
         {
             get { return _preferencesCmd ?? (_preferencesCmd = new RelayCommand(param => ShowPreferences(), param => GlobalSettings.Instance.EnablePreferences || !GlobalSettings.Instance.IsConnectedToDevice)); }
@@ -269,6 +274,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
         private bool? ShowMenuDialog(DialogViewModelBase dialog)
         {
             return _dialogService.ShowDialog<PopupWindowView>(this, dialog);
+        }
+
+        private void ShowStabilityCheck()
+        {
+            StabilityCheckViewModel stabilityCheckVM = new StabilityCheckViewModel();
+            if (ShowMenuDialog(stabilityCheckVM) == true)
+                stabilityCheckVM.Save();
         }
 
         private void ShowPreferences()

@@ -25,6 +25,15 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.Sonde
                 Settings.GlobalSettings.Instance.IsConnectedToDevice == true &&
                 Settings.GlobalSettings.Instance.UIUpdatingFirmware == false)
             {
+                // The notice is shown once per loss; the timer closes it when the link comes back.
+                if (this._lostConnectionDialog == null)
+                {
+                    this._lostConnectionDialog = new LostConnectionDialog { Owner = Window.GetWindow(this) };
+                    this._lostConnectionDialog.Closed += this.dlg_Closed;
+                    this._dialogOpened = this._userClosedLostConnectionDialog = true;
+                    this._lostConnectionDialog.Show();
+                    return;
+                }
                 // This check must come before the increment. The counter rests at int.MaxValue,
                 // and incrementing it there would overflow.
                 if ((this._dialogOpened == false) && (this._intervalCnt >= this._intervalForRepeatNotice))
@@ -47,6 +56,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.Sonde
                     this._lostConnectionDialog.Close();
                     Settings.GlobalSettings.Instance.UpdateGroups = true;
                 }
+                this._lostConnectionDialog = null;
                 // Parking the counter at int.MaxValue keeps the increment branch from running
                 // until dlg_Closed sets it back to 0.
                 this._intervalCnt = int.MaxValue;     // We have regained the connection or we are updating, we can reset and stop any more time interval ramping.

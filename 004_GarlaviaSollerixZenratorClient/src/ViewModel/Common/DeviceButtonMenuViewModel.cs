@@ -171,6 +171,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
             set
             {
                 _isDeviceListButtonChecked = value;
+                // Opening the menu fills its list with the devices attached now.
+                if (value)
+                    UpdateDevices();
                 OnPropertyChanged("IsDeviceListButtonChecked");
             }
         }

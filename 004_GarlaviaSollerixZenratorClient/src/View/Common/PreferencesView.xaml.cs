@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Garlavia.Sollerix.Zenrator.Client.View.Common
+{
+    public partial class PreferencesView : UserControl
+    {
+        public PreferencesView()
+        {
+            InitializeComponent();
+        }
+    }
+}
