@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 
 namespace Garlavia.Sollerix.HEPI
 {
@@ -49,17 +48,6 @@ namespace Garlavia.Sollerix.HEPI
                 tzID |= 0x80;
             }
             return tzID;
-        }
-
-        /// <summary>Adds ".hlf" unless the name already ends with it (any case).</summary>
-        public static string AppendHLFIfNeeded(string fileName)
-        {
-            const string hlfExt = ".hlf";
-            if (fileName.EndsWith(hlfExt, true, CultureInfo.InvariantCulture))
-            {
-                return fileName;
-            }
-            return fileName + hlfExt;
         }
     }
 }

@@ -41,7 +41,6 @@ namespace Garlavia.Sollerix.Zenrator.Client.Settings
             MonitoringLogger = LogManager.GetLogger("Monitoring");
             OverviewLogger = LogManager.GetLogger("Overview");
             RealtimeLogger = LogManager.GetLogger("Realtime");
-            SensorLogger = LogManager.GetLogger("Sensor");
             SensorsLogger = LogManager.GetLogger("Sensors");
             SettingsLogger = LogManager.GetLogger("Settings");
             UpdateFirmwareLogger = LogManager.GetLogger("UpdateFirmware");
@@ -101,7 +100,6 @@ namespace Garlavia.Sollerix.Zenrator.Client.Settings
         public ILog MonitoringLogger { get; private set; }
         public ILog OverviewLogger { get; private set; }
         public ILog RealtimeLogger { get; private set; }
-        public ILog SensorLogger { get; private set; }
         public ILog SensorsLogger { get; private set; }
         public ILog SettingsLogger { get; private set; }
         public ILog UpdateFirmwareLogger { get; private set; }
