@@ -125,6 +125,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
         /// </summary>
         private bool PingHost(string hostName = "")
         {
+            // A host set in the configuration (NetworkCheckHost) is pinged instead of the DNS
+            // server and the public resolver.
+            string checkHost = Garlavia.Sollerix.Zenrator.Config.Util.CnnStringRetreiver.GetKeyValue("NetworkCheckHost");
+            if (!String.IsNullOrEmpty(checkHost))
+                hostName = checkHost;
             try
             {
                 if (hostName == "")
