@@ -258,7 +258,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
 
         public ICommand SystemUpdateCmd
         {
-            get { return _systemUpdateCmd ?? (_systemUpdateCmd = new RelayCommand(param => ShowMenuDialog(GlobalSettings.Instance.SystemUpdateVM))); }
+            get { return _systemUpdateCmd ?? (_systemUpdateCmd = new RelayCommand(param => ShowSystemUpdate())); }
         }
 
         public ICommand InstallUpdateZipCmd
@@ -274,6 +274,20 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
         private bool? ShowMenuDialog(DialogViewModelBase dialog)
         {
             return _dialogService.ShowDialog<PopupWindowView>(this, dialog);
+        }
+
+        /// <summary>
+        /// Shows what the update check found; Install downloads the software update, or else the
+        /// configuration database update.
+        /// </summary>
+        private void ShowSystemUpdate()
+        {
+            if (ShowMenuDialog(GlobalSettings.Instance.SystemUpdateVM) != true)
+                return;
+            if (!String.IsNullOrEmpty(GlobalSettings.Instance.AlvoviaUpdateFileName))
+                ShowMenuDialog(new AlvoviaDownloadingUpdatesViewModel());
+            else if (!String.IsNullOrEmpty(GlobalSettings.Instance.HcffUpdateFileName))
+                ShowMenuDialog(new HcffDownloadingUpdatesViewModel());
         }
 
         private void ShowStabilityCheck()
