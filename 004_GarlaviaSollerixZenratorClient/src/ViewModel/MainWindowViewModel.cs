@@ -108,13 +108,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
             ShowStartScreen();
         }
 
+        /// <summary>
+        /// Lists the devices anew: a new start screen probes every port again, so a device that
+        /// is gone drops out and one whose sonde came or went shows its new type.
+        /// </summary>
         public void RefreshStartScreen()
         {
-            StartupViewModel startVM = Workspace as StartupViewModel;
-            if (startVM != null)
-                startVM.UpdateDeviceList();
-            else
-                ShowStartScreen();
+            ShowStartScreen();
         }
 
         /// <summary>
@@ -124,6 +124,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
         public void SlaveDisconnected()
         {
             GlobalSettings.Instance.IsConnectedToDevice = false;
+            GlobalSettings.Instance.CurrentDevice = null;
             if (_workspaceBeforeFile != null && _workspaceBeforeFile != Workspace && _workspaceBeforeFile != _sondeVM)
                 _workspaceBeforeFile.Dispose();
             _workspaceBeforeFile = null;
@@ -159,10 +160,12 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
 
         public void ShowLogFileView(string logFilePath, DeviceViewModel currentDevice)
         {
-            MainLogFileWorkspaceViewModel fileVM = new MainLogFileWorkspaceViewModel(currentDevice, logFilePath);
-            if (!(Workspace is MainLogFileWorkspaceViewModel))
+            if (!(Workspace is MainLogFileWorkspaceViewModel) && !(Workspace is LoadingFileViewModel))
                 _workspaceBeforeFile = Workspace;
-            ReplaceWorkspace(fileVM);
+            // The loading screen is shown while the file is read, which starts once it is drawn.
+            ReplaceWorkspace(new LoadingFileViewModel());
+            System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background,
+                new Action(() => ReplaceWorkspace(new MainLogFileWorkspaceViewModel(currentDevice, logFilePath))));
         }
 
         public void ReturnFromFileView()

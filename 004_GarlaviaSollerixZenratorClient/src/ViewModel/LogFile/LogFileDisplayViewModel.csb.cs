@@ -1132,6 +1132,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
          _viewOptionsVM.LineThickness = LineThickness;
          _viewOptionsVM.ShowGrid = ShowGrid;
          _viewOptionsVM.ShowSymbols = ShowSymbols;
+         _viewOptionsVM.TextSize = TextSize;
       }
 
       private void ShowExportSettingsPopup()
