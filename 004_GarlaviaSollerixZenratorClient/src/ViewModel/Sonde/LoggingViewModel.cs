@@ -27,12 +27,23 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
     {
         /// <summary>
         /// One row of the trigger list: a parameter that can start secondary-interval logging.
+        /// IsChecked notifies, so a template change re-checks the rows on screen.
         /// </summary>
-        public class TriggerViewModel
+        public class TriggerViewModel : System.ComponentModel.INotifyPropertyChanged
         {
+            private bool _isChecked;
+            public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
             public ushort ParamID { get; set; }
             public string Name { get; set; }
-            public bool IsChecked { get; set; }
+            public bool IsChecked
+            {
+                get { return _isChecked; }
+                set
+                {
+                    _isChecked = value;
+                    if (PropertyChanged != null) PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs("IsChecked"));
+                }
+            }
             public TriggerTypeEnum TriggerType { get; set; }
             public double Val1 { get; set; }
             public double Val2 { get; set; }
@@ -316,6 +327,12 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                     }
                 }
                 _allLogs = logs;
+                // The active log is read without its log tag; it is the listed log of the same name.
+                LogFileViewModel tag = logs.LastOrDefault(l => l.Name == active.Name);
+                if (tag != null)
+                {
+                    active.LogTagIndex = tag.LogTagIndex;
+                }
             }
             catch (Exception e)
             {
