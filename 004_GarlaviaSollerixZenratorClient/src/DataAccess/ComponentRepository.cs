@@ -70,6 +70,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 {
                     TDevice config = UIDevices.GetDevice(report.Description.DevFamily, report.Description.DevModel);
                     FillFromDescription(comModule, report.Description, config);
+                    // The module's setups show the values it reports, as a sensor's do.
+                    if (report.ComponentState != null && report.ComponentState.Length > 0)
+                        comModule.InitialSetupState = report.ComponentState[0].SetupStates;
                 }
             }
             finally

@@ -26,8 +26,14 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.Sonde
                 Settings.GlobalSettings.Instance.UIUpdatingFirmware == false)
             {
                 // The notice is shown once per loss; the timer closes it when the link comes back.
+                // Idle and connected is the normal state, so the loss is the device's USB port
+                // being gone from the attached list.
                 if (this._lostConnectionDialog == null)
                 {
+                    if (Settings.GlobalSettings.Instance.HepiCom.GetAttachedDevices.Contains(Settings.GlobalSettings.Instance.HepiCom.USBPort))
+                    {
+                        return;
+                    }
                     this._lostConnectionDialog = new LostConnectionDialog { Owner = Window.GetWindow(this) };
                     this._lostConnectionDialog.Closed += this.dlg_Closed;
                     this._dialogOpened = this._userClosedLostConnectionDialog = true;

@@ -38,6 +38,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde.UpdateFirmware
             : base(GlobalSettings.Instance.UpdateFirmwareLogger)
         {
             DisplayName = UIStrings.UpdateFirmware_InstallingFirmwareDots;
+            // Nothing was reset yet: a failed download leaves the device connected.
+            FirmwareUpdateResetSuccess = true;
         }
 
         public bool InstallationSuccess { get; set; }
