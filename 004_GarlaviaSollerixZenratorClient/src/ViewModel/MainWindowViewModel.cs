@@ -160,7 +160,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
 
         public void ShowLogFileView(string logFilePath, DeviceViewModel currentDevice)
         {
-            if (!(Workspace is MainLogFileWorkspaceViewModel) && !(Workspace is LoadingFileViewModel))
+            // The start screen is not kept (going back builds a new one), so it is disposed and its
+            // device timer stops.
+            if (!(Workspace is MainLogFileWorkspaceViewModel) && !(Workspace is LoadingFileViewModel) && !(Workspace is StartupViewModel))
                 _workspaceBeforeFile = Workspace;
             // The loading screen is shown while the file is read, which starts once it is drawn.
             ReplaceWorkspace(new LoadingFileViewModel());
