@@ -50,6 +50,18 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
             }
         }
 
+        [Fact]
+        public void CommModulePageSetupsHoldTheValuesTheModuleReports() {
+            // The module reports one setup with one input, 7.
+            var report = Ok((byte)1, (byte)1, (ushort)1, Text("CM-7", 20), 0u, 0u, 0u, (ushort)0, (byte)1, (byte)1,
+                            0u, 0u, (ushort)1, (ushort)1, 7u, (byte)0, (byte)0, (ushort)0);
+            using (var dev = new PlayedDevice(p => p[1] == (byte)HEPI_CmdId_Enum.DeviceReport ? report : null)) {
+                GlobalSettings.Instance.HepiCom = new HEPICom();
+                var module = ComponentRepository.LoadComModule(dev.Module, false);
+                Assert.Equal(7u, module.InitialSetupState[0].Inputs[0].uintVal);
+            }
+        }
+
         static ParameterViewModel Param(ushort id, string units = "C") {
             return new ParameterViewModel(Parameter.CreateParameter(id, "Temperature", units, 0, 100));
         }
