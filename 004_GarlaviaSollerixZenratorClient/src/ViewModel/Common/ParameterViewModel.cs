@@ -151,6 +151,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
             set
             {
                 _liveValue = value;
+                _liveValueValidated = !float.IsNaN(value);
                 _activeRange = null;
                 if (_ranges != null && !float.IsNaN(value))
                 {
@@ -181,7 +182,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
         }
 
         /// <summary>
-        /// Whether the last value typed in (UpdateValue) was a number.
+        /// Whether the last value set, or typed in (UpdateValue), was a number.
         /// </summary>
         public bool LiveValueValidated
         {

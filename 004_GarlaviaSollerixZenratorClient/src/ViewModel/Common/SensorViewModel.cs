@@ -1921,10 +1921,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
             foreach (ParameterViewModel vm in AllDependencies)
             {
                 // Only dependencies that have a live system value are kept, and each one is given
-                // that value.
+                // that value; while the system reports none (NaN), the value typed for it is kept.
                 if (dict.ContainsKey(vm.Param.ID))
                 {
-                    vm.LiveValue = dict[vm.Param.ID].LiveValue;
+                    if (!float.IsNaN(dict[vm.Param.ID].LiveValue))
+                        vm.LiveValue = dict[vm.Param.ID].LiveValue;
                     _externalDependencies.Add(vm);
                     result = true;
                 }

@@ -26,11 +26,12 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
         }
 
         /// <summary>
-        /// Every feature that can be protected, with whether it is.
+        /// Every feature that can be protected, with whether it is; a new list on each read, so that
+        /// the page shows the features again after an edit.
         /// </summary>
         public List<ProtectedFeature> PossibleProtectedFeatures
         {
-            get { return GlobalSettings.Instance.ProtectedFeaturesRepo.PossibleProtectedFeatures; }
+            get { return GlobalSettings.Instance.ProtectedFeaturesRepo.PossibleProtectedFeatures.ToList(); }
         }
 
         public ICommand EditSecurityCmd
