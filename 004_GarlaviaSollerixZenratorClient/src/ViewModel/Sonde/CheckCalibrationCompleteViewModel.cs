@@ -592,8 +592,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
         {
             try
             {
-                // The interval and the check are stored under the sensor's current calibration
-                // number, or under 0 if there is none.
+                // The interval is written to the sensor's current calibration number, or to 0 if
+                // there is none. The store command itself always uses calibration number 0, which
+                // the calibration log reports as a check.
                 byte calnum = 0;
 
                 // Background device traffic is held back during the save. If an exception is
@@ -611,6 +612,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                     }
                     GlobalSettings.Instance.HepiCom.SaveCalibrationInterval(_sensor.Sensor, calnum, CalibrationInterval);
                 }
+
+                calnum = 0;
 
                 Logger.Info(string.Format("Sending Device Calibration Store Command (0x86) for calibration check. Device Address={0}, Component Number={1}, Calibration Number={2}", _sensor.Sensor.DeviceAddress, _sensor.Sensor.ComponentNumber, calnum));
                 Logger.Info(string.Format("UserID={0}", GlobalSettings.Instance.CurrentUser));
