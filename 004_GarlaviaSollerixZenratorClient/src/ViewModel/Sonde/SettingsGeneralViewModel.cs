@@ -99,7 +99,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
 
         /// <summary>
         /// Date part of the sonde's clock. Editing it (or SondeTime) stops the ticking clock until
-        /// StartUpdateTimerDelayed writes the edited time.
+        /// StartUpdateTimerDelayed writes the edited time; a picked date is written that way at once
+        /// (the time pickers call it when they lose focus).
         /// </summary>
         public DateTime SondeDate
         {
@@ -108,6 +109,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
             {
                 _clockTimer.Stop();
                 _sondeDateTime = value.Date + _sondeDateTime.TimeOfDay;
+                StartUpdateTimerDelayed();
                 OnPropertyChanged("SondeDate");
             }
         }
