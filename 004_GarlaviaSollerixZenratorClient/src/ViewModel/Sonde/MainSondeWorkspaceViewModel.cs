@@ -38,6 +38,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
         private string _comModuleName = String.Empty;
         private RelayCommand _showCommModule;
         private DeviceButtonMenuViewModel _deviceButtonVM; 
+        private LogOverviewViewModel _logOverviewVM;
 
         public MainSondeWorkspaceViewModel(DeviceViewModel deviceVM) : base(GlobalSettings.Instance.ClientLogger)
         {
@@ -90,6 +91,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
 
             if (_wsSettings != null)
                 _wsSettings.Dispose();
+
+            if (_logOverviewVM != null)
+                _logOverviewVM.Dispose();
 
             // Dispose of sonde device control.
             if (CurrentDevice != null)
@@ -369,6 +373,14 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                 }
                 return _deviceButtonVM;
             }
+        }
+
+        /// <summary>
+        /// The sonde bar's log status: name, icon and tooltip of the sonde's current log.
+        /// </summary>
+        public LogOverviewViewModel LogOverviewVM
+        {
+            get { return _logOverviewVM ?? (_logOverviewVM = new LogOverviewViewModel(null)); }
         }
 
         public int AlertCount
