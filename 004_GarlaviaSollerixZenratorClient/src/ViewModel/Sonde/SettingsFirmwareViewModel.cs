@@ -39,7 +39,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
         public static bool HasDownloadedFirmwareUpdates { get; private set; }
 
         /// <summary>
-        /// The sonde itself and its sensors.
+        /// The sonde itself and its sensors; a new list on each read, so that the page shows the
+        /// versions found again after a check.
         /// </summary>
         public List<SensorViewModel> AllSensors
         {
@@ -50,7 +51,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                 {
                     return _deviceSensor == null ? new List<SensorViewModel>() : new List<SensorViewModel> { _deviceSensor };
                 }
-                return list.AllSensorsPlusSlave;
+                return list.AllSensorsPlusSlave.ToList();
             }
         }
 
