@@ -10,8 +10,9 @@ using static Garlavia.Sollerix.Zenrator.Tests.PlayedDevice;
 
 namespace Garlavia.Sollerix.Zenrator.Tests {
     /// <summary>
-    /// The calibration page's data without WPF: a sensor's calibration log read from a played sonde, and the
-    /// external value (e.g. barometric pressure) that calibrating a sensor waits for.
+    /// The calibration and sensors pages' data without WPF: a sensor's calibration log read from a played
+    /// sonde, a sensor's service run on it, and the external value (e.g. barometric pressure) that
+    /// calibrating a sensor waits for.
     /// </summary>
     public class ClientCalibrationTests {
         public ClientCalibrationTests() {
@@ -33,6 +34,16 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
                 Assert.Equal(new[] { true, false }, history.Select(h => h.EventType == EventTypeEnum.Check));
                 Assert.Equal(new[] { "", cal.Name }, history.Select(h => h.CalibrationType));
                 Assert.Equal("4; 7; 0; 0", history[1].Standards);
+            }
+        }
+
+        [Fact]
+        public void SensorServiceIsRunOnTheSensorsDeviceAndComponent() {
+            using (var dev = new PlayedDevice(p => Reply(0, new byte[0]))) {
+                GlobalSettings.Instance.HepiCom = new HEPICom { USBPort = dev.Module };
+                var service = new ServiceViewModel(new TService { serviceID = 0x8021 }, new Component { Name = "pH", DeviceAddress = 2, ComponentNumber = 3 });
+                service.RunServiceCmd.Execute(null);
+                Assert.Equal(Bytes((byte)2, (byte)3, (ushort)0x8021), PayloadOf(dev.Received.Single(), 0x89));
             }
         }
 
