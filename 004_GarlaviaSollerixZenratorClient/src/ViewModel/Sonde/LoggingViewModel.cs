@@ -312,7 +312,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                     hepi.GetCurrentLogFileWithDetails(ref active);
                 }
                 _currentLog = new LogFileViewModel(active);
-                GlobalSettings.Instance.CurrentLog = active;
+                GlobalSettings.Instance.CurrentLog = active.Status == LogStatusEnum.None ? null : active;
                 GlobalSettings.Instance.CurrentLogChanged = true;
 
                 ObservableCollection<LogFileViewModel> logs = new ObservableCollection<LogFileViewModel>();
