@@ -148,11 +148,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                     {
                         if (_sensor.Parameters.AllFilteredParameters != null && _sensor.Parameters.AllFilteredParameters.Count > 1)
                         {
-                            // This is the sensor's own collection, not a copy: RemoveAt(0) drops
-                            // the first parameter from the sensor's filtered list as well.
-                            ObservableCollection<ParameterViewModel> secondary = _sensor.Parameters.AllFilteredParameters;
-                            // Read PrimaryParameter before this getter, or index 0 is gone and a
-                            // different parameter becomes primary.
+                            // A copy of the sensor's filtered list, so that RemoveAt(0) leaves the
+                            // sensor's list (and the primary parameter of a later check) as it is.
+                            ObservableCollection<ParameterViewModel> secondary = new ObservableCollection<ParameterViewModel>(_sensor.Parameters.AllFilteredParameters);
                             secondary.RemoveAt(0);
                             foreach (ParameterViewModel pvm in secondary)
                             {
