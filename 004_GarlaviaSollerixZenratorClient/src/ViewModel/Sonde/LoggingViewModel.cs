@@ -448,8 +448,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
             if (_dialogService.ShowDialog<PopupWindowView>(GlobalSettings.Instance.MasterViewModel, vm) == true)
             {
                 vm.Save();
-                _templates.Add(vm);
-                SelectedTemplate = vm;
+                // The repository refuses (and says so) a name it holds already; only a stored
+                // template joins the list.
+                if (_templateRepository.ContainsTemplate(template))
+                {
+                    _templates.Add(vm);
+                    SelectedTemplate = vm;
+                }
             }
         }
 
