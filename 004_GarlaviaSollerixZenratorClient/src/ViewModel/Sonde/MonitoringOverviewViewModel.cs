@@ -31,11 +31,15 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
             Settings.GlobalSettings.Instance.LiveMonitoring = true;
             base.Activated();
 
-            // Only an already created real-time tab is activated; activation alone does not create
-            // one.
+            // Only already created tabs are activated; activation alone does not create one. A
+            // running depth profile re-sends its parameter group, as another page may have set its own.
             if (_realtimeWorkspace != null)
             {
                 _realtimeWorkspace.Activated();
+            }
+            if (_depthProfileWorkspace != null)
+            {
+                _depthProfileWorkspace.Activated();
             }
         }
 
