@@ -16,7 +16,6 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
     /// </summary>
     public class ClientCalibrationTests {
         public ClientCalibrationTests() {
-            MonoHost.Install();
             Client.NewDatabase();
         }
 

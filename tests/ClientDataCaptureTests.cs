@@ -12,7 +12,7 @@ using Xunit;
 namespace Garlavia.Sollerix.Zenrator.Tests {
     /// <summary>Captured monitoring rows saved as an .hlf log (SaveDataCaptureViewModel), read back by LogFileParser.</summary>
     public class ClientDataCaptureTests {
-        public ClientDataCaptureTests() { MonoHost.Install(); Client.Ready(); }
+        public ClientDataCaptureTests() { Client.Ready(); }
 
         [Fact]
         public void CapturedRowsAreSavedOldestFirstAsADepthProfileLogWithoutOverwriting() {

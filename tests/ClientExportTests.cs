@@ -18,8 +18,6 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
     /// client's writers, called as the export dialog calls them once the file name is chosen.
     /// </summary>
     public class ClientExportTests {
-        public ClientExportTests() { MonoHost.Install(); }
-
         /// <summary>Writes the log, loads its parameter for export as the log view does, runs the writer and returns the log's path.</summary>
         static string Export(string writer, string target, params object[] options) {
             Client.NewDatabase();

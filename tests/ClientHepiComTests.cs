@@ -9,8 +9,6 @@ using static Garlavia.Sollerix.Zenrator.Tests.PlayedDevice;
 namespace Garlavia.Sollerix.Zenrator.Tests {
     /// <summary>The client's HEPICom with a device played over the USB stand-in.</summary>
     public class ClientHepiComTests {
-        public ClientHepiComTests() { MonoHost.Install(); }
-
         /// <summary>A com module with a sonde behind it: the broadcast ping is answered from the host address.</summary>
         static PlayedDevice ComModuleWithSonde(bool inBootloader = false) {
             return new PlayedDevice(p => {

@@ -10,8 +10,6 @@ using Xunit;
 namespace Garlavia.Sollerix.Zenrator.Tests {
     /// <summary>An HLF log written by the log-file generator (005), read back by the client's LogFileParser.</summary>
     public class ClientLogFileTests {
-        public ClientLogFileTests() { MonoHost.Install(); }
-
         static readonly DateTime Start = new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Local);
 
         /// <summary>Writes a log of two entries (device headers, parameter 0x81F2, and a note in the second) and returns its bytes.</summary>

@@ -9,8 +9,6 @@ using Xunit;
 namespace Garlavia.Sollerix.Zenrator.Tests {
     /// <summary>The log table's rows, read a page at a time through the virtualizing collection the table binds to.</summary>
     public class ClientLogTableTests {
-        public ClientLogTableTests() { MonoHost.Install(); }
-
         [Fact]
         public void Rows_ArriveByPage_AfterAReset() {
             var rows = Enumerable.Range(0, 250).Select(i => new List<DataPoint> { DataPoint.CreateDataPoint(System.DateTime.Today.AddMinutes(i)) }).ToList();

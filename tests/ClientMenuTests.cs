@@ -11,8 +11,6 @@ using Xunit;
 namespace Garlavia.Sollerix.Zenrator.Tests {
     /// <summary>The stability-check dialog's criteria and the device menu's list, without WPF.</summary>
     public class ClientMenuTests {
-        public ClientMenuTests() { MonoHost.Install(); }
-
         [Fact]
         public void StabilityCheck_StoredOrDefaultCriteriaPerParameter_SavedForBothViews() {
             Client.NewDatabase();

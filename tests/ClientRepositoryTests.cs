@@ -11,8 +11,6 @@ using Xunit;
 namespace Garlavia.Sollerix.Zenrator.Tests {
     /// <summary>The client's repositories on a client database made by the client's own create script.</summary>
     public class ClientRepositoryTests {
-        public ClientRepositoryTests() { MonoHost.Install(); }
-
         [Fact]
         public void Settings_KeyValueAndBool_ReadBack() {
             Client.NewDatabase();

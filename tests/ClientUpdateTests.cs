@@ -11,8 +11,6 @@ using Xunit;
 namespace Garlavia.Sollerix.Zenrator.Tests {
     /// <summary>The update check's choice of files, against an update server on 127.0.0.1 laid out as the client reads it.</summary>
     public class ClientUpdateTests {
-        public ClientUpdateTests() { MonoHost.Install(); }
-
         /// <summary>Serves the given paths (CRC lists) on 127.0.0.1 until disposed.</summary>
         sealed class UpdateServer : IDisposable {
             readonly HttpListener _listener = new HttpListener();

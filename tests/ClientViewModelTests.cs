@@ -21,7 +21,6 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
     /// </summary>
     public class ClientViewModelTests {
         public ClientViewModelTests() {
-            MonoHost.Install();
             using (var con = new SQLiteConnection(Client.NewDatabase())) {
                 con.Open();
                 // Parameter 17: real time within 0.5 over 3 readings; depth profile within 10 % over 2.
