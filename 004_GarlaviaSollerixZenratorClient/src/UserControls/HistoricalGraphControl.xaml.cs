@@ -1,5 +1,7 @@
+using System;
 using System.Linq;
 using System.Windows.Controls;
+using Gigasoft.ProEssentials;
 using Garlavia.Sollerix.Zenrator.Client.Model;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile;
@@ -39,30 +41,39 @@ namespace Garlavia.Sollerix.Zenrator.Client.UserControls
         /// </summary>
         public void Reload(LogFileDisplayViewModel vm)
         {
-            pesgo1.PeFunction.Reset();
             var graphed = vm == null || vm.ParameterGraphList == null ? new ParameterViewModel[0] : vm.ParameterGraphList.ToArray();
             var first = graphed.SelectMany(p => p.AllDataPoints).Where(dp => dp.TimeStamp.HasValue)
                                .Select(dp => dp.TimeStamp.Value).DefaultIfEmpty().Min();
-            pesgo1.PeData.Subsets = graphed.Length;
-            pesgo1.PeData.Points = graphed.Select(p => p.AllDataPoints.Count).DefaultIfEmpty().Max();
-            pesgo1.PeString.XAxisLabel = "s";
+            Plot(pesgo1, graphed, first);
+        }
+
+        /// <summary>
+        /// Draws one line per graphed parameter: its readings from start on, against the seconds
+        /// since start.
+        /// </summary>
+        internal static void Plot(Pesgo chart, ParameterViewModel[] graphed, DateTime start)
+        {
+            chart.PeFunction.Reset();
+            chart.PeData.Subsets = graphed.Length;
+            chart.PeData.Points = graphed.Select(p => p.AllDataPoints.Count(dp => dp.TimeStamp >= start)).DefaultIfEmpty().Max();
+            chart.PeString.XAxisLabel = "s";
             for (int s = 0; s < graphed.Length; s++)
             {
-                pesgo1.PeString.SubsetLabels[s] = graphed[s].Name + " - " + graphed[s].Units;
-                pesgo1.PeColor.SubsetColors[s] = graphed[s].LineColor;
-                pesgo1.PeLegend.SubsetColors[s] = graphed[s].LineColor;
+                chart.PeString.SubsetLabels[s] = graphed[s].Name + " - " + graphed[s].Units;
+                chart.PeColor.SubsetColors[s] = graphed[s].LineColor;
+                chart.PeLegend.SubsetColors[s] = graphed[s].LineColor;
                 int point = 0;
                 foreach (DataPoint dp in graphed[s].AllDataPoints)
                 {
-                    if (dp.Value.HasValue && dp.TimeStamp.HasValue)
+                    if (dp.Value.HasValue && dp.TimeStamp.HasValue && dp.TimeStamp.Value >= start)
                     {
-                        pesgo1.PeData.X[s, point] = (float)(dp.TimeStamp.Value - first).TotalSeconds;
-                        pesgo1.PeData.Y[s, point] = dp.Value.Value;
+                        chart.PeData.X[s, point] = (float)(dp.TimeStamp.Value - start).TotalSeconds;
+                        chart.PeData.Y[s, point] = dp.Value.Value;
                         point++;
                     }
                 }
             }
-            pesgo1.Refresh();
+            chart.Refresh();
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Controls;
-using Garlavia.Sollerix.Zenrator.Client.Model;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde;
 
@@ -39,31 +38,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.UserControls
 
         private void Redraw(object sender, EventArgs e)
         {
-            pesgo1.PeFunction.Reset();
             var graphed = _viewModel == null || _viewModel.ParameterGraphList == null ? new ParameterViewModel[0] : _viewModel.ParameterGraphList.ToArray();
             DateTime start = graphed.SelectMany(p => p.AllDataPoints).Where(dp => dp.TimeStamp.HasValue)
                                     .Select(dp => dp.TimeStamp.Value).DefaultIfEmpty().Max()
                                     .AddSeconds(_viewModel == null ? 0 : -_viewModel.LiveViewWindowSecs);
-            pesgo1.PeData.Subsets = graphed.Length;
-            pesgo1.PeData.Points = graphed.Select(p => p.AllDataPoints.Count(dp => dp.TimeStamp >= start)).DefaultIfEmpty().Max();
-            pesgo1.PeString.XAxisLabel = "s";
-            for (int s = 0; s < graphed.Length; s++)
-            {
-                pesgo1.PeString.SubsetLabels[s] = graphed[s].Name + " - " + graphed[s].Units;
-                pesgo1.PeColor.SubsetColors[s] = graphed[s].LineColor;
-                pesgo1.PeLegend.SubsetColors[s] = graphed[s].LineColor;
-                int point = 0;
-                foreach (DataPoint dp in graphed[s].AllDataPoints)
-                {
-                    if (dp.Value.HasValue && dp.TimeStamp.HasValue && dp.TimeStamp.Value >= start)
-                    {
-                        pesgo1.PeData.X[s, point] = (float)(dp.TimeStamp.Value - start).TotalSeconds;
-                        pesgo1.PeData.Y[s, point] = dp.Value.Value;
-                        point++;
-                    }
-                }
-            }
-            pesgo1.Refresh();
+            HistoricalGraphControl.Plot(pesgo1, graphed, start);
         }
     }
 }
