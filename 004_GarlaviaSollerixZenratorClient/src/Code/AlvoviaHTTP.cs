@@ -24,7 +24,6 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
         {
             this._client = new WebClient();
             _client.DownloadProgressChanged += _client_DownloadProgressChanged;
-            _client.DownloadFileCompleted += new AsyncCompletedEventHandler(_client_DownloadFileCompleted);
         }
 
         protected AsyncCompletedEventHandler DownloadFileCompletedAction(string localFilePath, string localTempFilePath)
@@ -48,6 +47,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
                         Microsoft.VisualBasic.FileIO.FileSystem.RenameFile(localTempFilePath, Path.GetFileName(localFilePath));
                     }
                 }
+                // The file has its final name before the completion is raised.
+                _client_DownloadFileCompleted(sender, e);
             });
             handler = new AsyncCompletedEventHandler(action);
             return handler;
@@ -59,7 +60,6 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
 
             this._client = new WebClient();
             _client.DownloadProgressChanged += _client_DownloadProgressChanged;
-            _client.DownloadFileCompleted += new AsyncCompletedEventHandler(_client_DownloadFileCompleted);
         }
 
         private void _client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
@@ -416,6 +416,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
                     }
 
                     string localTempFile = localFile + "temp";
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(localFile)));
 
                     if (File.Exists(localTempFile))
                     {
@@ -444,6 +445,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
             {
                 _logger.DebugFormat("Attempting to download {0} to {1}", remoteFile, localFile);
                 string localTempFile = localFile + "temp";
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(localFile)));
 
                 if (File.Exists(localTempFile))
                 {

@@ -59,6 +59,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             Component comModule = new Component();
             comModule.Name = UIStrings.StartView_ComModule;
             comModule.IsInBootLoader = isInBootloader;
+            // The module's report's first component, component 1.
+            comModule.ComponentNumber = 1;
 
             CommunicationModule previousPort = hepiCom.USBPort;
             if (port != null)
@@ -95,6 +97,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 if (GlobalSettings.Instance.HepiCom.GetComponentStatus(sensor.Name, devAddress, sensor.DeviceIndex, compNum, ref status) == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
                 {
                     sensor.DiagCode = status.Component.DiagCode;
+                    sensor.Status = GlobalSettings.Instance.HepiCom.ConvertCompStatusByteToEnum(status.Component.CompStatus);
                     sensor.StatusBits = status.Component.CompStatus;
                 }
             }
@@ -159,6 +162,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             {
                 TSMComponent smComponent = smDevice.SMComponent[component];
                 c.ComponentNumber = smComponent.ComponentNumInDevice;
+                c.Status = GlobalSettings.Instance.HepiCom.ConvertCompStatusByteToEnum(smComponent.CompStatus);
                 c.StatusBits = smComponent.CompStatus;
                 c.DiagCode = smComponent.DiagCode;
             }

@@ -186,11 +186,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
                 Uri urlAlvoviaUri = new Uri(_http.BaseUri, _http.AlvoviaFolderRelative(GlobalSettings.Instance.AlvoviaUpdateFileName));
 
 
-                bool alvoviaHsDownloadOk = await _http.DownloadFileAsync(urlAlvoviaUri, filePath);
-                if (alvoviaHsDownloadOk)
-                {
-                    DownloadSuccess = true;
-                }
+                await _http.DownloadFileAsync(urlAlvoviaUri, filePath);
             }
         }
 
@@ -222,6 +218,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
 
         void _http_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            DownloadSuccess = e.Error == null && !e.Cancelled;
             if (this.DownloadAlvoviaFinished != null)
             {
                 DownloadAlvoviaFinished(this, null);

@@ -232,16 +232,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
 
                 String filePath1 = Path.Combine(GlobalSettings.Instance.HcffFilePath, GlobalSettings.Instance.HcffUpdateFileName);
                 Uri urlHcffUri = new Uri(_http.BaseUri, _http.ConfigFolderRelative(GlobalSettings.Instance.HcffUpdateFileName));
-                bool alvoviaHcffDownloadOk = await _http.DownloadFileAsync(urlHcffUri, filePath1);
-                if (alvoviaHcffDownloadOk)
-                {
-                    DownloadSuccess = true;
-                }
+                await _http.DownloadFileAsync(urlHcffUri, filePath1);
             }
         }
 
         void _http_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            DownloadSuccess = e.Error == null && !e.Cancelled;
             CancelOk = true;
             InstallOk = false;
             StatusMessage = UIStrings.System_Download_Failed;

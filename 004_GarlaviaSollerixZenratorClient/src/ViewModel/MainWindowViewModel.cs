@@ -147,6 +147,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
 
         public void ShowCommModuleView(DeviceViewModel device, bool cameFromSonde)
         {
+            GlobalSettings.Instance.HepiCom.GetSystemInformationReport(DeviceTypeEnum.ComModule);
             ReplaceWorkspace(new CommModuleViewModel(device, cameFromSonde));
         }
 

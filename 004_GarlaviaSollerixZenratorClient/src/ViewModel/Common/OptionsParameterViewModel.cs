@@ -29,15 +29,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
             this.DisplayOnGrid  = pvm.DisplayOnGrid;
             this.IndexInParameterList = pvm.IndexInParameterList;
 
-            // Max is assigned before min. The setters reject a min that is not below the current
-            // max, and a max that is not above the current min, so this order matters. Starting
-            // from 0/0, copying 0–10 works max-first but would drop a min of 0... (min 0 equals
-            // max 0). Any copied min at or above 0 is lost if min goes first.
+            // The scale is copied past the setters, which refuse a max not above the current min
+            // (from 0/0, a scale wholly below zero would be lost).
             this.LineColor      = pvm.LineColor;
             this.AutoScale      = pvm.AutoScale;
             this.ManualScale    = pvm.ManualScale;
-            this.MaxYScale      = pvm.MaxYScale;
-            this.MinYScale      = pvm.MinYScale;
+            this._maxYScale     = pvm.MaxYScale;
+            this._minYScale     = pvm.MinYScale;
         }
 
         public string Name

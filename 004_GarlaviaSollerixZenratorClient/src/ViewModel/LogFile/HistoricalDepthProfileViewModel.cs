@@ -672,10 +672,10 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
                         //  put the reported depth into the graph's depth array
                         Pesgo1.PeData.Y[cntr, j] = (float)(_logFileVM.AllParameters[_logFileVM.DepthSensorIdx].AllDataPoints[j].Value.Value) * -1;
                         // A zero depth is skipped so a reading at the surface can never become the
-                        // graph floor. maxDepth is cast to int, so a depth of -12.7 becomes -12
-                        // and ManualMinY lands a fraction above the deepest point.
+                        // graph floor. maxDepth is rounded down, so a depth of -12.7 gives -13
+                        // and ManualMinY lies below the deepest point.
                         if (Pesgo1.PeData.Y[cntr, j] != 0 && Math.Abs(Pesgo1.PeData.Y[cntr, j]) > Math.Abs(maxDepth))
-                            maxDepth = (int)Pesgo1.PeData.Y[cntr, j]; // set max depth for graph
+                            maxDepth = (int)Math.Floor(Pesgo1.PeData.Y[cntr, j]); // set max depth for graph
                         curValueFloat = (float)(alvm.AllDataPoints[j].Value.Value);
                         // cntr is both the subset row and the parameter index handed to ScaleData.
                         // This keeps the plotted X row and the scale limits tied to the same

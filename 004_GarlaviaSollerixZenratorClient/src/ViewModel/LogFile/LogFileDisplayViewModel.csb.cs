@@ -955,8 +955,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
                   }
               }
 
-              // This makes sure that at least one parameter is displayed
-              if( parametersToTable.Count == 0 )
+              // This makes sure that at least one parameter is displayed (the notes column alone does not count)
+              if( parametersToTable.All( p => String.Compare( p.Name, UIStrings.Calibration_Notes ) == 0 ) )
               {
                   foreach( var parameter in AllParameters )
                   {

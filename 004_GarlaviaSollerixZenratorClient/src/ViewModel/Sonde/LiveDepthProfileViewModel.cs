@@ -738,9 +738,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
               {
                 if ((Pesgo1.PeData.Y[Pesgo1_subset, curDataPoint] != 0) && Math.Abs(Pesgo1.PeData.Y[Pesgo1_subset, curDataPoint]) > Math.Abs(maxDepth))
                 {
-                  // The cast truncates toward zero. For example, -12.7 becomes -12, so the axis
-                  // can stop just short of the deepest point.
-                  maxDepth = (int)Pesgo1.PeData.Y[Pesgo1_subset, curDataPoint];
+                  // Rounded down, so that -12.7 gives -13 and the axis reaches the deepest point.
+                  maxDepth = (int)Math.Floor(Pesgo1.PeData.Y[Pesgo1_subset, curDataPoint]);
                 }
               }
               temp = (float)_monitoringVM.DataCaptureVM.CapturedDataArray[j][idx].Value.Value;

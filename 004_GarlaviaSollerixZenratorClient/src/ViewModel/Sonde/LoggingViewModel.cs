@@ -357,13 +357,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                 EndDate = t.EndDate,
                 WarmUpTime = t.SensorWarmupTime,
                 PrimaryInterval = t.PrimaryInterval,
-                SecondaryInterval = t.UsingSecondaryIntervalLogging ? t.SecondaryInterval : 0,
+                SecondaryInterval = triggers.Count > 0 ? t.SecondaryInterval : 0,
                 Username = t.Username,
                 OfficeName = t.OfficeName,
                 OfficeDetail = t.OfficeDetail,
                 LocationName = t.LocationName,
                 LocationDetail = t.LocationDetail,
-                SecondaryTriggers = t.UsingSecondaryIntervalLogging ? triggers : new List<SecondaryTrigger>(),
+                SecondaryTriggers = triggers,
                 Status = LogStatusEnum.Scheduled
             };
             log.NumChecks = (byte)log.SecondaryTriggers.Count;
