@@ -1,17 +1,19 @@
 using System.Linq;
+using System.Threading;
 using Garlavia.Sollerix.Zenrator.Client.DataAccess;
 using Garlavia.Sollerix.Zenrator.Client.Model;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Common;
 using Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde;
 using Garlavia.Sollerix.Zenrator.Common;
+using Garlavia.Sollerix.Zenrator.Common.HepiDataTypes;
 using Xunit;
 using static Garlavia.Sollerix.Zenrator.Tests.PlayedDevice;
 
 namespace Garlavia.Sollerix.Zenrator.Tests {
     /// <summary>
     /// The calibration and sensors pages' data without WPF: a sensor's calibration log read from a played
-    /// sonde, a sensor's service run on it, and the external value (e.g. barometric pressure) that
+    /// sonde, its calibrations beside one hidden from the user, a sensor's service run on it, and the external value (e.g. barometric pressure) that
     /// calibrating a sensor waits for.
     /// </summary>
     public class ClientCalibrationTests {
@@ -34,6 +36,21 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
                 Assert.Equal(new[] { "", cal.Name }, history.Select(h => h.CalibrationType));
                 Assert.Equal("4; 7; 0; 0", history[1].Standards);
             }
+        }
+
+        [Fact]
+        public void CalibrationHiddenFromTheUser_TheNextReadsItsOwnStatesAndIsSentUnderItsOwnNumber() {
+            // Calibration 1 of the temperature sensor is for primary access only; calibration 2, for everyone.
+            Client.WithChangedConfig("UPDATE calibration SET accessConfig_enum_id = 13 WHERE id = 1;" +
+                "INSERT INTO calibration VALUES (2,2,12,16,80,81); INSERT INTO calibrationStep VALUES (2,2,82,83,4);", parser => {
+                var states = new[] { 4f, 7f }.Select(v => new THEPICalState { NumCals = 1, CalInput = new[] { new TValue { floatVal = v } } }).ToArray();
+                var sensor = new SensorViewModel(new Component { Name = "Temperature", DeviceFamily = 1, DeviceModel = 1, ComponentNumber = 2, InitialCalStates = states }, false);
+                for (int i = 0; i < 100 && sensor.AllCalibrations.Count == 0; i++)
+                    Thread.Sleep(50);
+                CalibrationViewModel cal = Assert.Single(sensor.AllCalibrations);
+                Assert.Equal(2, cal.CalNumber);
+                Assert.Equal(new[] { 7f }, cal.PreviousInputs);
+            });
         }
 
         [Fact]

@@ -1,15 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Garlavia.Sollerix.Zenrator.Client.Code;
+using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
+using Garlavia.Sollerix.Zenrator.Client.ViewModel;
 using Xunit;
 
 namespace Garlavia.Sollerix.Zenrator.Tests {
-    /// <summary>The update check's choice of files, against an update server on 127.0.0.1 laid out as the client reads it.</summary>
+    /// <summary>The update check's choice of files and a download, against an update server on 127.0.0.1 laid out as the client reads it.</summary>
     public class ClientUpdateTests {
         /// <summary>Serves the given paths (CRC lists) on 127.0.0.1 until disposed.</summary>
         sealed class UpdateServer : IDisposable {
@@ -56,6 +59,28 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
                 Assert.Equal("HCFF_00000010.db", http.GetHcffFileName(0x0B));
                 Assert.Equal("", http.GetHcffFileName(0x10));
                 Assert.Equal("01_01_0105.bin", http.GetFirmwareFileName(1, 1));
+            }
+        }
+
+        [Fact]
+        public void ConfigurationUpdate_DownloadedIntoANewFolderUnderItsFinalName_CrcChecked() {
+            Client.Ready();
+            string served = Path.GetTempFileName();
+            File.WriteAllText(served, "configuration database");
+            using (var server = new UpdateServer(new Dictionary<string, string> {
+                { "/updates/configFiles/CRCList.txt", "HCFF_00000010.db," + Utility.CalculateCRC(served).ToString("X8") },
+                { "/updates/configFiles/HCFF_00000010.db", "configuration database" } })) {
+                GlobalSettings.Instance.HttpDetails = new HTTPInfo { ServerAddress = server.Address, ServerPath = "updates" };
+                GlobalSettings.Instance.HcffFilePath = Path.Combine(Path.GetTempPath(), "hcff-" + Guid.NewGuid().ToString("N"));
+                GlobalSettings.Instance.HcffUpdateFileName = "HCFF_00000010.db";
+                var dialog = new HcffDownloadingUpdatesViewModel();
+                for (int i = 0; i < 100 && dialog.StatusMessage != UIStrings.System_Download_Complete; i++)
+                    Thread.Sleep(100);
+                Assert.Equal(UIStrings.System_Download_Complete, dialog.StatusMessage);
+                Assert.True(dialog.InstallOk);
+                string saved = Path.Combine(GlobalSettings.Instance.HcffFilePath, "HCFF_00000010.db");
+                Assert.Equal("configuration database", File.ReadAllText(saved));
+                Assert.False(File.Exists(saved + "temp"));
             }
         }
 

@@ -11,10 +11,12 @@ using Garlavia.Sollerix.Zenrator.Common;
 using Garlavia.Sollerix.Zenrator.Common.HepiDataTypes;
 using Xunit;
 using static Garlavia.Sollerix.Zenrator.Tests.PlayedDevice;
+using StatusEnum = Garlavia.Sollerix.Zenrator.Client.Model.StatusEnum;
 
 namespace Garlavia.Sollerix.Zenrator.Tests {
     /// <summary>
-    /// The client's view models without WPF: the start screen's device list, the settings helpers, a
+    /// The client's view models without WPF: the start screen's device list, the comm-module page's setups, the
+    /// sensors' status, the settings helpers, a
     /// parameter's live value (range precision, typed entry, stability), the unit chosen for a quantity, a
     /// setup input's value.
     /// Each test has a client database of its own, made by the client's script.
@@ -49,15 +51,31 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
             }
         }
 
-        [Fact]
-        public void CommModulePageSetupsHoldTheValuesTheModuleReports() {
-            // The module reports one setup with one input, 7.
-            var report = Ok((byte)1, (byte)1, (ushort)1, Text("CM-7", 20), 0u, 0u, 0u, (ushort)0, (byte)1, (byte)1,
+        /// <summary>A device report of the seed's model (family 1, model 1) with one component state: one setup with one input, 7.</summary>
+        static readonly byte[] ModelReport = Ok((byte)1, (byte)1, (ushort)1, Text("CM-7", 20), 0u, 0u, 0u, (ushort)0, (byte)1, (byte)1,
                             0u, 0u, (ushort)1, (ushort)1, 7u, (byte)0, (byte)0, (ushort)0);
-            using (var dev = new PlayedDevice(p => p[1] == (byte)HEPI_CmdId_Enum.DeviceReport ? report : null)) {
+
+        [Fact]
+        public void CommModulePageListsTheSetupsOfItsComponent1_HoldingTheValuesTheModuleReports() {
+            using (var dev = new PlayedDevice(p => p[1] == (byte)HEPI_CmdId_Enum.DeviceReport ? ModelReport : null)) {
                 GlobalSettings.Instance.HepiCom = new HEPICom();
                 var module = ComponentRepository.LoadComModule(dev.Module, false);
                 Assert.Equal(7u, module.InitialSetupState[0].Inputs[0].uintVal);
+                Assert.Equal(new[] { "Date/Time", "Audio" }, new SensorViewModel(module, false).AllSetups.Select(s => s.Name));
+            }
+        }
+
+        [Fact]
+        public void SensorStatusIsTakenFromTheStatusByteTheSondeReports() {
+            // The system: the sonde itself (address 2) and, at address 3, the seed's model with its two components,
+            // reporting the status bytes 2 (a warning) and 32 (an alarm).
+            var system = Ok((byte)2, (byte)2, (byte)1, (byte)1, (byte)0, (byte)3, (byte)1, (byte)1, (byte)2,
+                            (byte)1, (byte)2, (byte)0, (byte)2, (byte)32, (byte)0);
+            using (var dev = new PlayedDevice(p => p[1] == 0x07 ? system : p[1] == (byte)HEPI_CmdId_Enum.DeviceReport ? ModelReport : null)) {
+                var hepi = new HEPICom { USBPort = dev.Module };
+                GlobalSettings.Instance.HepiCom = hepi;
+                hepi.LoadDeviceReport(dev.Module, DeviceTypeEnum.Sonde);
+                Assert.Equal(new[] { StatusEnum.Warning, StatusEnum.Alarm }, new ComponentRepository().GetComponents().Select(c => c.Status).ToArray());
             }
         }
 

@@ -116,6 +116,18 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
         }
 
         [Fact]
+        public void PredefinedInputsTakeTheDataTypeOfTheirOwnSetupInput() {
+            // The averaging setup gets a second input, the Float reference (input 4), and "Accurate" a value for it.
+            Client.WithChangedConfig("INSERT INTO componentSetupInput VALUES (4,3,4); INSERT INTO componentSetupPredefinedInput VALUES (3,2,2,25.5);", parser => {
+                TComponentSetupPredefined[] predef = null;
+                parser.RetSetupsPredefinedOfComponent(1, 1, 2, ref predef);
+                TInputPredefined[] inputs = predef.Single().setupPredefines[1].inputPredefinedDesc.inputPredefines;
+                Assert.Equal(new[] { 1, 2 }, inputs.Select(i => (int)i.inputNumber));
+                Assert.Equal(new byte[] { 4, 0 }, inputs.Select(i => i.inputDataType)); // UInt16 samples, Float reference
+            });
+        }
+
+        [Fact]
         public void CalibrationsOfComponent() {
             TCalib[] cals = null;
             P.RetCalibrationsOfComponent(1, 1, 2, ref cals);

@@ -387,9 +387,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
                     // clearing the old one, so the UI keeps the old list until the property
                     // notifications after completion.
                     _calibrations = new ObservableCollection<CalibrationViewModel>();
-                    // calNumber counts only the calibrations that pass the access check, but it is
-                    // also used to index InitialCalStates. When a calibration is filtered out, the
-                    // later ones read the states at the shifted index.
+                    // calNumber is the calibration's position among all of the component's
+                    // calibrations, as the device reports their states, hidden ones included.
                     byte calNumber = 0;
                     foreach (TCalib calibration in calibrations)
                     {
@@ -402,13 +401,12 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
                             }
                         }
                         // Calibrations whose access level is above the current user's are left
-                        // out. CalNumber is 1-based over the visible ones: the first one added
-                        // gets 1.
+                        // out. CalNumber is 1-based over all of them: the first one gets 1.
+                        calNumber++;
+                        calibrationVM.CalNumber = calNumber;
                         if (calibration.accessConfiguration <= (int)GlobalSettings.Instance.AccessLevel)
                         {
                             _calibrations.Add(calibrationVM);
-                            calNumber++;
-                            calibrationVM.CalNumber = calNumber;
                         }
                     }
                 }
