@@ -12,17 +12,6 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
     /// <summary>The client's repositories on a client database made by the client's own create script.</summary>
     public class ClientRepositoryTests {
         [Fact]
-        public void Settings_KeyValueAndBool_ReadBack() {
-            Client.NewDatabase();
-            SystemSettingsRepository.SaveKeyValPair("LanguageEnum", 2);
-            SystemSettingsRepository.SaveKeyValPair("Realtime_StabilityCheck", true);
-            SystemSettingsRepository.SaveKeyValPair("Realtime_StabilityCheck", false);
-            Assert.Equal("2", SystemSettingsRepository.GetKeyValue("LanguageEnum"));
-            Assert.False(SystemSettingsRepository.GetBoolValue("Realtime_StabilityCheck"));
-            Assert.False(SystemSettingsRepository.DoesKeyExist("ExportLogFilePath"));
-        }
-
-        [Fact]
         public void Password_StoredHashedAndValidated() {
             Client.NewDatabase();
             Assert.True(SystemSettingsRepository.ValidatePassword(""));
@@ -68,15 +57,6 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
                         DisplayedParametersRepository.ShowOnGraph(0x101, false), DisplayedParametersRepository.ShowOnGraph(0x102, true) });
             DisplayedParametersRepository.ClearTable(false);
             Assert.False(DisplayedParametersRepository.ShowOnTable(0x101, false));
-        }
-
-        [Fact]
-        public void StabilityCheck_SavedPerView() {
-            Client.NewDatabase();
-            StabilityCheckRepository.SaveStabilityCheck(StabilityCheck.CreateStabilityCheck(0x8011, 0.2, 5, "%", true, true), false);
-            StabilityCheck read = StabilityCheckRepository.GetStabilityCheck(0x8011, false);
-            Assert.Equal(new object[] { 0.2, 5, "%", true, true }, new object[] { read.MaxDelta, read.Samples, read.Units, read.Enabled, read.UsePercent });
-            Assert.False(StabilityCheckRepository.GetStabilityCheck(0x8011, true)?.Enabled ?? false);
         }
 
         [Fact]

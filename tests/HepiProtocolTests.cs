@@ -200,12 +200,13 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
         }
 
         [Fact]
-        public void The_single_device_of_the_interface_is_opened_and_its_interfaces_are_the_open_pipes() {
-            using (new PlayedDevice(p => Ok())) {
+        public void The_single_device_of_the_interface_is_opened_and_a_closed_module_sends_nothing() {
+            using (var dev = new PlayedDevice(p => Ok())) {
                 var module = CommunicationModule.GetSingleDevice(InterfaceGuid);
                 Assert.Equal(HEPI_ErrorCodesEnum.HEPI_NO_ERROR, module.ExecuteCommand(new SystemResetCommand(Sonde)));
-                module.Interfaces[0].Device.Dispose();
-                Assert.Throws<USBException>(() => module.ExecuteCommand(new SystemResetCommand(Sonde)));
+                module.TheDevice = null;
+                Assert.Equal(HEPI_ErrorCodesEnum.UNKNOWN_ERROR, module.ExecuteCommand(new SystemResetCommand(Sonde)));
+                Assert.Single(dev.Received);
             }
         }
 
@@ -241,9 +242,13 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
         }
 
         [Fact]
-        public void No_reply_is_a_USB_timeout() {
-            using (var dev = new PlayedDevice(p => null)) {
+        public void No_reply_reaches_the_caller_as_the_USB_timeout_and_the_next_command_is_still_sent() {
+            int calls = 0;
+            using (var dev = new PlayedDevice(p => ++calls == 1 ? null : Ok((ushort)3))) {
                 Assert.Throws<USBException>(() => dev.Module.ExecuteCommand(new SystemLogTagInfoCommand(Sonde)));
+                var info = new SystemLogTagInfoCommand(Sonde);
+                dev.Run(info);
+                Assert.Equal(3, info.LogTags);
             }
         }
     }

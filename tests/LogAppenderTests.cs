@@ -42,23 +42,27 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
                 : new string[0];
         }
 
-        static List<object[]> Query(string cnnString, string sql) {
+        /// <summary>The rows of sql, whose @logger, where it has one, is the given logger name.</summary>
+        static List<object[]> Query(string cnnString, string sql, string logger = null) {
             var rows = new List<object[]>();
             using (var cnn = new SQLiteConnection(cnnString)) {
                 cnn.Open();
-                using (var cmd = new SQLiteCommand(sql, cnn))
-                using (var r = cmd.ExecuteReader())
-                    while (r.Read()) {
-                        var row = new object[r.FieldCount];
-                        r.GetValues(row);
-                        rows.Add(row);
-                    }
+                using (var cmd = new SQLiteCommand(sql, cnn)) {
+                    if (logger != null)
+                        cmd.Parameters.AddWithValue("@logger", logger);
+                    using (var r = cmd.ExecuteReader())
+                        while (r.Read()) {
+                            var row = new object[r.FieldCount];
+                            r.GetValues(row);
+                            rows.Add(row);
+                        }
+                }
             }
             return rows;
         }
 
         const string LogsOf = "select t.Thread, t.LogLevel, t.LogDateTime, t.LogMessage, t.LogID from tLogs t " +
-                              "join tLogger l on l.LoggerID = t.tLoggerID where l.LoggerName = '{0}' order by t.LogID";
+                              "join tLogger l on l.LoggerID = t.tLoggerID where l.LoggerName = @logger order by t.LogID";
 
         static long LocalSeconds() => (long)Math.Floor((DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds);
 
@@ -70,7 +74,7 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
             log.Error("read failed", new InvalidOperationException("no reply"));
             var to = LocalSeconds();
 
-            var rows = Query(CnnString, string.Format(LogsOf, "Sonde.Write"));
+            var rows = Query(CnnString, LogsOf, "Sonde.Write");
             Assert.Equal(2, rows.Count);
             Assert.Equal(System.Threading.Thread.CurrentThread.ManagedThreadId.ToString(), rows[0][0]);
             Assert.Equal(new object[] { 40000L, "<> - sonde connected" }, new[] { rows[0][1], rows[0][3] });
@@ -90,11 +94,11 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
             while (Archives().Length == 0 && n <= Limit);
 
             var archive = Assert.Single(Archives());
-            var archived = Query("Data Source=" + archive, string.Format(LogsOf, "Sonde.Rotate"));
+            var archived = Query("Data Source=" + archive, LogsOf, "Sonde.Rotate");
             Assert.Equal("<> - entry " + n, archived.Last()[3]);
             Assert.Equal((long)Limit, archived.Last()[4]);   // rotated once the file held Limit rows
             Assert.Empty(Query(CnnString, "select * from tLogs"));
-            Assert.Single(Query(CnnString, "select * from tLogger where LoggerName = 'Sonde.Rotate'"));
+            Assert.Single(Query(CnnString, "select * from tLogger where LoggerName = @logger", "Sonde.Rotate"));
         }
 
         [Theory]

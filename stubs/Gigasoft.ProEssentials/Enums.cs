@@ -13,7 +13,7 @@ namespace Gigasoft.ProEssentials.Enums
     public enum LegendLocation { RightOfHeader, SideUpperRight }
     public enum TABorder { SingleLine, Color }
     public enum TextShadows { None }
-    public enum ManualScaleControl { None, MinAndMax }
+    public enum ManualScaleControl { MinAndMax }
     public enum ShowAxis { Both, LeftAxis, BottomAxis, Axis1, NoAxis }
     public enum ShowTickMarks { ShowNone }
     public enum YearMonthDayPrompt { Show_constant_day, NeverShow }

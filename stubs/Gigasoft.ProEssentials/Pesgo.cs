@@ -87,7 +87,7 @@ namespace Gigasoft.ProEssentials
     }
 
     /// <summary>An extra axis set by SetExtraAxisX / SetExtraAxisTX.</summary>
-    public class PeExtraAxis
+    internal class PeExtraAxis
     {
         public float Min, Max, Param1, Param2;
         public string Label, Format;
@@ -102,8 +102,8 @@ namespace Gigasoft.ProEssentials
         private readonly Pesgo _owner;
         private Structs.HotSpotData _hotSpot;
         internal PeFunctionProps(Pesgo owner) { _owner = owner; }
-        public List<PeExtraAxis> ExtraAxesX { get; } = new List<PeExtraAxis>();
-        public List<PeExtraAxis> ExtraAxesTX { get; } = new List<PeExtraAxis>();
+        internal List<PeExtraAxis> ExtraAxesX { get; } = new List<PeExtraAxis>();
+        internal List<PeExtraAxis> ExtraAxesTX { get; } = new List<PeExtraAxis>();
 
         /// <summary>Clears all chart state back to a new control's.</summary>
         public void Reset() { _owner.ResetProperties(); ExtraAxesX.Clear(); ExtraAxesTX.Clear(); }

@@ -7,7 +7,5 @@ namespace MadWizard.WinUSBNet
     public class USBException : Exception
     {
         public USBException(string message) : base(message) { }
-
-        public USBException(string message, Exception innerException) : base(message, innerException) { }
     }
 }

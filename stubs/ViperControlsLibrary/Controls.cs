@@ -1,7 +1,8 @@
 // Stand-in for ViperControlsLibrary (Garlavia.Sollerix.Zenrator.ViperControlsLibrary.Controls), the
-// maker's control library, which is not here: small working WPF controls. Each is a text box with a
-// bindable Value; the up-downs add up/down buttons and the arrow keys, stepping by Increment within
-// Minimum..Maximum; the pickers parse the typed time when the box loses focus or Enter is pressed.
+// maker's control library, which is not here: small working WPF controls. Each is a text box, with a
+// bindable Value but for the 12-hour picker (nothing binds or reads its value); the up-downs add up/down
+// buttons and the arrow keys, stepping by 1 (0.1 for doubles); the 24-hour picker parses the typed time
+// when the box loses focus or Enter is pressed.
 using System;
 using System.Globalization;
 using System.Windows;
@@ -53,28 +54,16 @@ namespace Garlavia.Sollerix.Zenrator.ViperControlsLibrary.Controls
                 (d, e) => ((ValueBox)d).ShowValue(), (d, v) => ((ValueBox)d).Clamp(v));
         }
         protected virtual object Clamp(object v) { return v; }
-        /// <summary>Re-applies the limits to Value when a limit changes.</summary>
-        protected static void Recoerce(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            d.CoerceValue(d is NumericUpDown ? NumericUpDown.ValueProperty : DoubleUpDown.ValueProperty);
-        }
     }
 
     public class NumericUpDown : ValueBox
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(int), typeof(NumericUpDown), Meta(0));
-        public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register("Minimum", typeof(int), typeof(NumericUpDown), new PropertyMetadata(0, Recoerce));
-        public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register("Maximum", typeof(int), typeof(NumericUpDown), new PropertyMetadata(100, Recoerce));
-        public static readonly DependencyProperty IncrementProperty = DependencyProperty.Register("Increment", typeof(int), typeof(NumericUpDown), new PropertyMetadata(1));
 
         public NumericUpDown() : base(true) { ShowValue(); }
         public int Value { get { return (int)GetValue(ValueProperty); } set { SetValue(ValueProperty, value); } }
-        public int Minimum { get { return (int)GetValue(MinimumProperty); } set { SetValue(MinimumProperty, value); } }
-        public int Maximum { get { return (int)GetValue(MaximumProperty); } set { SetValue(MaximumProperty, value); } }
-        public int Increment { get { return (int)GetValue(IncrementProperty); } set { SetValue(IncrementProperty, value); } }
 
-        protected override object Clamp(object v) { return Math.Max(Minimum, Math.Min(Maximum, (int)v)); }
-        protected override void Step(int direction) { Commit(); Value += direction * Increment; }
+        protected override void Step(int direction) { Commit(); Value += direction; }
         protected override void Commit() { int v; if (int.TryParse(Box.Text, NumberStyles.Integer, CultureInfo.CurrentCulture, out v)) Value = v; ShowValue(); }
         protected override void ShowValue() { Box.Text = Value.ToString(CultureInfo.CurrentCulture); }
     }
@@ -82,39 +71,22 @@ namespace Garlavia.Sollerix.Zenrator.ViperControlsLibrary.Controls
     public class DoubleUpDown : ValueBox
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double), typeof(DoubleUpDown), Meta(0.0));
-        public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register("Minimum", typeof(double), typeof(DoubleUpDown), new PropertyMetadata(0.0, Recoerce));
-        public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register("Maximum", typeof(double), typeof(DoubleUpDown), new PropertyMetadata(100.0, Recoerce));
-        public static readonly DependencyProperty IncrementProperty = DependencyProperty.Register("Increment", typeof(double), typeof(DoubleUpDown), new PropertyMetadata(0.1));
 
         public DoubleUpDown() : base(true) { ShowValue(); }
         public double Value { get { return (double)GetValue(ValueProperty); } set { SetValue(ValueProperty, value); } }
-        public double Minimum { get { return (double)GetValue(MinimumProperty); } set { SetValue(MinimumProperty, value); } }
-        public double Maximum { get { return (double)GetValue(MaximumProperty); } set { SetValue(MaximumProperty, value); } }
-        public double Increment { get { return (double)GetValue(IncrementProperty); } set { SetValue(IncrementProperty, value); } }
 
-        protected override object Clamp(object v) { return Math.Max(Minimum, Math.Min(Maximum, (double)v)); }
-        protected override void Step(int direction) { Commit(); Value = Math.Round(Value + direction * Increment, 6); }
+        protected override void Step(int direction) { Commit(); Value = Math.Round(Value + direction * 0.1, 6); }
         protected override void Commit() { double v; if (double.TryParse(Box.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out v)) Value = v; ShowValue(); }
         protected override void ShowValue() { Box.Text = Value.ToString(CultureInfo.CurrentCulture); }
     }
 
-    /// <summary>A time of day in 12-hour form with seconds ("hh:mm:ss AM"); Value is a DateTime whose date is kept.</summary>
+    /// <summary>A time of day in 12-hour form with seconds ("hh:mm:ss AM"), typed into the box; it has no value.</summary>
     public class TimePickerAMPMwSecs : ValueBox
     {
-        private const string Format = "hh:mm:ss tt";
-        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(DateTime), typeof(TimePickerAMPMwSecs), Meta(DateTime.Today));
+        public TimePickerAMPMwSecs() : base(false) { }
 
-        public TimePickerAMPMwSecs() : base(false) { ShowValue(); }
-        public DateTime Value { get { return (DateTime)GetValue(ValueProperty); } set { SetValue(ValueProperty, value); } }
-
-        protected override void Commit()
-        {
-            DateTime t;
-            if (DateTime.TryParseExact(Box.Text.Trim(), new[] { Format, "h:mm:ss tt", "h:mm tt" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out t))
-                Value = Value.Date + t.TimeOfDay;
-            ShowValue();
-        }
-        protected override void ShowValue() { Box.Text = Value.ToString(Format, CultureInfo.InvariantCulture); }
+        protected override void Commit() { }
+        protected override void ShowValue() { }
     }
 
     /// <summary>A time in 24-hour form ("HH:mm:ss"); Value is a TimeSpan within one day.</summary>

@@ -147,7 +147,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
 
         public void ShowCommModuleView(DeviceViewModel device, bool cameFromSonde)
         {
-            GlobalSettings.Instance.HepiCom.GetSystemInformationReport(DeviceTypeEnum.ComModule);
+            // Its maximum of table parameters; a module in its bootloader answers only bootloader commands.
+            if (!device.IsInBootloader)
+                GlobalSettings.Instance.HepiCom.GetSystemInformationReport(DeviceTypeEnum.ComModule);
             ReplaceWorkspace(new CommModuleViewModel(device, cameFromSonde));
         }
 
