@@ -99,7 +99,7 @@ namespace Garlavia.Sollerix.Zenrator.ConfigSQLiteParser
         /// <summary>
         /// Always returns a TInputDesc. With no inputs, noOfInputs is 0 and inputs stays null.
         /// </summary>
-        private static TInputDesc GetSetupInputDescription(long setupID, SQLiteConnection con)
+        internal static TInputDesc GetSetupInputDescription(long setupID, SQLiteConnection con)
         {
             SQLiteCommand cmd = null;
             SQLiteDataReader rdr = null;

@@ -179,7 +179,7 @@ namespace Garlavia.Sollerix.Zenrator.ConfigSQLiteParser
             {
                 // This query's enum_value is not tied to input_number; each input's data type is
                 // taken from the setup's inputs below instead.
-                List<byte> inputDataTypes = GetSetupInputDataTypes(componentSetupId, con);
+                TInput[] setupInputs = Setup.GetSetupInputDescription(componentSetupId, con).inputs;
                 string sqlQuery = String.Format(
                                     @"SELECT        
                                          componentSetupPredefinedInput.input_number, 
@@ -213,7 +213,7 @@ namespace Garlavia.Sollerix.Zenrator.ConfigSQLiteParser
                     // Values are stored as double and narrowed to float, which can lose precision.
                     inputPredefined.inputValue = (float)inputValue;
                     // input_number counts the setup's inputs from 1.
-                    inputPredefined.inputDataType = inputDataTypes[(int)inputNumber - 1];
+                    inputPredefined.inputDataType = setupInputs[inputNumber - 1].dataType;
 
                     datalist.Add(inputPredefined);
                 }
@@ -238,31 +238,6 @@ namespace Garlavia.Sollerix.Zenrator.ConfigSQLiteParser
 
             return retVal;
 
-        }
-
-        /// <summary>
-        /// The data types of the setup's inputs, in the order that Setup lists the inputs.
-        /// </summary>
-        private static List<byte> GetSetupInputDataTypes(long componentSetupId, SQLiteConnection con)
-        {
-            List<byte> dataTypes = new List<byte>();
-            using (SQLiteCommand cmd = new SQLiteCommand(@"SELECT enum.enum_value
-                                         FROM componentSetupInput, input, enum
-                                         WHERE (componentSetupInput.componentSetup_id = @setupId)
-                                           AND (input.id = componentSetupInput.input_id)
-                                           AND (input.dataType_enum_id = enum.id)
-                                         ORDER BY componentSetupInput.id", con))
-            {
-                cmd.Parameters.AddWithValue("@setupId", componentSetupId);
-                using (SQLiteDataReader reader = cmd.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        dataTypes.Add((byte)(long)reader["enum_value"]);
-                    }
-                }
-            }
-            return dataTypes;
         }
         #endregion
     }
