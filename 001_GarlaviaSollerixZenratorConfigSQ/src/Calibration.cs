@@ -69,9 +69,9 @@ namespace Garlavia.Sollerix.Zenrator.ConfigSQLiteParser
                         long renderScreenID = (long)reader["renderType_enum_id"];
                         long descIndex = (long)reader["desc_deviceString_id"];
                         long nameIndex = (long)reader["name_deviceString_id"];
-                        // The LEFT OUTER JOIN can yield a NULL paramID; that DBNull fails this
-                        // unboxing, the catch swallows it and the whole result becomes null.
-                        long paramID = (long)reader["paramID"];
+                        // The LEFT OUTER JOIN can yield a NULL paramID; that DBNull leaves the
+                        // default parameter id at 0.
+                        long paramID = reader["paramID"] == DBNull.Value ? 0 : (long)reader["paramID"];
 
                         calib.accessConfiguration = Common.GetAccessType(accessConfigurationID);
                         calib.renderScreenType = Common.GetRenderScreenType(renderScreenID);
