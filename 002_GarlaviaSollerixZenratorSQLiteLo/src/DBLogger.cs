@@ -82,10 +82,12 @@ namespace Garlavia.Sollerix.Zenrator.SQLiteLogAppender {
 
             LogRotationSchedule logRotSched = LogRotation.GetLogRotationSchedule();
 
-            // rotateSize stays 0 for any other rotation type, so numRecords < rotateSize is never
-            // true and RotateLogDB rotates on every call.
+            // For any other rotation type rotateSize is set to the largest value, so RotateLogDB
+            // does not rotate on record count.
             if(logRotSched.TypeOfRotation == LogRotationType.OnRecordNum)
                 rotateSize =  logRotSched.NumRecsToRotateOn;
+            else
+                rotateSize = ulong.MaxValue;
 
             SetNumberOfRecords();
             InitializeLoggersMap();
@@ -151,6 +153,11 @@ namespace Garlavia.Sollerix.Zenrator.SQLiteLogAppender {
                     continue;
                 }
                 break; // sucessful rotation
+            }
+
+            if (retryCount >= 10) {
+                numRecords = 0;
+                return;
             }
 
             // create a fresh db

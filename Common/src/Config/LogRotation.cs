@@ -3,12 +3,12 @@ using Garlavia.Sollerix.Zenrator.Config.Util;
 
 namespace Garlavia.Sollerix.Zenrator.Config {
     /// <summary>
-    /// How the log database is rotated. DBLogger only honours a record count for OnRecordNum;
-    /// any other type leaves its limit at 0, so the database rotates on every write.
+    /// How the log database is rotated: DBLogger rotates it once it holds a record count for
+    /// OnRecordNum, and never for Never.
     /// </summary>
     public enum LogRotationType {
         OnRecordNum,
-        OnEveryWrite
+        Never
     }
 
     public class LogRotationSchedule {
