@@ -296,7 +296,10 @@ namespace Garlavia.Sollerix.HEPI
     /// </summary>
     public void RenumerateDevice()
     {
-      this._currentDevice.Dispose();
+      if (this._currentDevice != null && this._currentDevice != this)
+      {
+        this._currentDevice.Dispose();
+      }
       this._currentDevice = null;
 
       Guid deviceInterfaceGuid = new Guid("5CDFC80A-76BC-43d8-AB80-F29665B1C787");
@@ -361,6 +364,12 @@ namespace Garlavia.Sollerix.HEPI
           {
             _currentDevice.Dispose();
           }
+        }
+
+        if (_theDevice != null)
+        {
+          _theDevice.Dispose();
+          this._isOpen = false;
         }
       }
       _disposed = true;
