@@ -76,6 +76,7 @@ namespace Garlavia.Sollerix.HEPI
             {
                 this.ParseError = true;
                 this.ParseErrorDescription = "DeviceBootloaderPageReadCommand.DecodeResponse " + ex.Message;
+                result = false;
             }
             return result;
         }
