@@ -41,7 +41,7 @@ namespace Garlavia.Sollerix.HEPI
                 // is read.
                 if (data.Length != this.ResponseSizeInBytes)
                 {
-                    this.ParseError = false;
+                    this.ParseError = true;
                     this.ParseErrorDescription = "DeviceCalibrationLogInfoCommand.DecodeResponse: number of bytes returned is incorrect.";
                     result = false;
                 }
@@ -53,7 +53,7 @@ namespace Garlavia.Sollerix.HEPI
             }
             catch (Exception ex)
             {
-                this.ParseError = false;
+                this.ParseError = true;
                 this.ParseErrorDescription = "DeviceCalibrationLogInfoCommand.DecodeResponse " + ex.Message;
                 result = false;
             }
