@@ -93,7 +93,7 @@ namespace Garlavia.Sollerix.HEPI
                 // localize guard case.
                 if (data.Length != this.ResponseSizeInBytes)
                 {
-                    this.ParseError = false;
+                    this.ParseError = true;
                     this.ParseErrorDescription = "DeviceCalibrationLogReportCommand.DecodeResponse: The number of bytes returned are not correct.";
                     result = false;
                 }
@@ -145,7 +145,7 @@ namespace Garlavia.Sollerix.HEPI
             }
             catch (Exception ex)
             {
-                this.ParseError = false;
+                this.ParseError = true;
                 this.ParseErrorDescription = "DeviceCalibrationLogReportCommand.DecodeResponse " + ex.Message;
                 result = false;
             }
