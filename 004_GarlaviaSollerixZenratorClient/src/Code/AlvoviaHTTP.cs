@@ -34,7 +34,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
                 _client.DownloadFileCompleted -= handler;
                 if (File.Exists(localTempFilePath))
                 {
-                    if (new FileInfo(localTempFilePath).Length == 0)
+                    if (e.Cancelled || e.Error != null || new FileInfo(localTempFilePath).Length == 0)
                     {
                         File.Delete(localTempFilePath);
                     }
@@ -64,7 +64,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
 
         private void _client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            if (e.Cancelled)
+            if (e.Cancelled && !ConnectionLost)
             {
                 return;
             }
@@ -343,7 +343,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
                 if (fileName.StartsWith(hcffPrepend) && fileName.EndsWith(hcffPostpend))
                 {
                     tempStr = fileName.Substring(hcffPrepend.Length, fileName.Length - hcffPrepend.Length - hcffPostpend.Length);
-                    keyVer = Int32.Parse(tempStr, NumberStyles.AllowHexSpecifier);
+                    keyVer = Int64.Parse(tempStr, NumberStyles.AllowHexSpecifier);
 
                     if (keyVer > curVersion)
                     {
