@@ -99,7 +99,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
             {
                 string line = reader.ReadLine();
                 string[] items = line.Split(',');
-                ret.Add(items[0], uint.Parse(items[1], NumberStyles.HexNumber));
+                if (items.Length < 2)
+                { continue; }
+                ret[items[0]] = uint.Parse(items[1], NumberStyles.HexNumber);
 
             }
 
