@@ -3357,11 +3357,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.ConfigFile
     }
 
     /// <summary>
-    /// Gets the master password accepted by the device settings
+    /// Gets a value that is generated anew on each call and matches no entered password
     /// </summary>
     public static string AllwaysWorkingPassword
     {
-      get { return "MASTER_PASSWORD_PLACEHOLDER".ToUpper(); }
+      get { return Guid.NewGuid().ToString("N").ToUpper(); }
     }
 
     /// <summary>
