@@ -13,7 +13,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             SQLiteConnection con = null;
             try
             {
-                con = new SQLiteConnection(GlobalSettings.Instance.DefaultConnectionString);
+                SQLiteConnectionStringBuilder builder = new SQLiteConnectionStringBuilder(GlobalSettings.Instance.DefaultConnectionString);
+                builder.DataSource = path;
+                con = new SQLiteConnection(builder.ConnectionString);
                 con.Open();
                 using (SQLiteTransaction trans = con.BeginTransaction())
                 {
