@@ -53,7 +53,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (conn.State == System.Data.ConnectionState.Open)
+                if (conn != null && conn.State == System.Data.ConnectionState.Open)
                     conn.Close();
             }
             return show;
@@ -95,7 +95,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (conn.State == System.Data.ConnectionState.Open)
+                if (conn != null && conn.State == System.Data.ConnectionState.Open)
                     conn.Close();
             }
             return show;
@@ -131,7 +131,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (conn.State == System.Data.ConnectionState.Open)
+                if (conn != null && conn.State == System.Data.ConnectionState.Open)
                     conn.Close();
             }
         }
@@ -166,7 +166,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (conn.State == System.Data.ConnectionState.Open)
+                if (conn != null && conn.State == System.Data.ConnectionState.Open)
                     conn.Close();
             }
         }
@@ -248,7 +248,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (conn.State == System.Data.ConnectionState.Open)
+                if (conn != null && conn.State == System.Data.ConnectionState.Open)
                     conn.Close();
             }
         }
@@ -283,7 +283,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (conn.State == System.Data.ConnectionState.Open)
+                if (conn != null && conn.State == System.Data.ConnectionState.Open)
                     conn.Close();
             }
         }
@@ -318,7 +318,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (conn.State == System.Data.ConnectionState.Open)
+                if (conn != null && conn.State == System.Data.ConnectionState.Open)
                     conn.Close();
             }
         }
@@ -358,7 +358,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (conn.State == System.Data.ConnectionState.Open)
+                if (conn != null && conn.State == System.Data.ConnectionState.Open)
                     conn.Close();
             }
             return exists;
