@@ -539,7 +539,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             bool bootloaderMode = false;
             // USBPort is swapped to the probed port for the duration of the command and then
             // restored. Both the command and the cache updates act on _currentDevice and USBPort.
-            // If a check below throws, the swap is not undone.
+            // If a check below throws, the swap is undone first.
             var origUsbPort = USBPort;
             USBPort = port;
             var cmd = new DeviceBootloaderFirmwareAttributesCommand(GetDeviceAddress(deviceType));
@@ -549,16 +549,27 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             cmd.FileSizeInBytes = 1024;
 
             _logger.DebugFormat("Doing a device bootloader firmware attributes command (Device Address = {0}, File Size = {1}) (0xF1)", cmd.DeviceAddress, cmd.FileSizeInBytes);
-            HEPI_ErrorCodesEnum retVal = _currentDevice.ExecuteCommand(cmd, 2);
+            HEPI_ErrorCodesEnum retVal;
+            try
+            {
+                retVal = _currentDevice.ExecuteCommand(cmd, 2);
+            }
+            catch (Exception)
+            {
+                USBPort = origUsbPort;
+                throw;
+            }
             _logger.DebugFormat("Firmware attributes result = {0}, response status = {1}  (PageSize = {2})", retVal, cmd.ResponseStatus, cmd.ProgramFlashPageSize);
 
             if (CheckForCommErrors(cmd, false))
             {
+                USBPort = origUsbPort;
                 throw new CommErrorException("Error checking if device is in bootloader mode");
             }
 
             if (CheckForParseErrors(cmd, false))
             {
+                USBPort = origUsbPort;
                 throw new ParseErrorException("Error checking if device is in bootloader mode");
             }
 
