@@ -204,11 +204,6 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             {
                 return false;
             }
-            //if password is the always working password allow login
-            else if ((password != null) && password.ToUpper() == UIStrings.AllwaysWorkingPassword)
-            {
-                return true;
-            }
             //Check if password is stored in database
             else if (DoesKeyExist("Password"))
             {
