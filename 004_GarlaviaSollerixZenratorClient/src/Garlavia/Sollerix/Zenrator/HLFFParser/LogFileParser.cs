@@ -151,7 +151,7 @@ namespace Garlavia.Sollerix.Zenrator.HLFFParser
             // Field strings shorter than 20 characters are returned whole, so in that case the
             // serial number and the system name come back as the same text.
             if (fullSerialName != "" && fullSerialName.Length >= 20)
-                return fullSerialName.Substring(19).Trim('\0');
+                return fullSerialName.Substring(20).Trim('\0');
 
             return fullSerialName;
         }
@@ -917,6 +917,12 @@ namespace Garlavia.Sollerix.Zenrator.HLFFParser
                                         // the outer loop seeks to pos again before its next read.
                                         pos -= PACKET_SIZE;
                                         bDataPacket = true;
+                                    }
+                                    else if (!IsUserPacket(packet))
+                                    {
+                                        // Steps back so this loop reads the packet after the note.
+                                        pos -= PACKET_SIZE;
+                                        _binaryReader.BaseStream.Position = pos;
                                     }
                                 }
                                 else if (IsSystemPacket(packet))
