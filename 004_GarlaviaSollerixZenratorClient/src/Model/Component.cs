@@ -84,6 +84,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.Model
                 if (_statusBits != value)
                 {
                     _statusBits = value;
+                    _statusMessage = string.Empty;
                     if (StatusChanged != null)
                         StatusChanged(this, null);
                 }
@@ -115,8 +116,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.Model
         {
             get
             {
-                // Once built, the message is cached and is not rebuilt when StatusBits changes
-                // later.
+                // Once built, the message is cached and is rebuilt after StatusBits changes.
                 if (String.IsNullOrEmpty(_statusMessage))
                 {
                     _statusMessage = CreateStatusMessage();
