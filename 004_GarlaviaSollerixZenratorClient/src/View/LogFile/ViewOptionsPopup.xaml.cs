@@ -73,7 +73,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.LogFile
         }
         private void rbManual_Checked(object sender, RoutedEventArgs e)
         {
-            // The parameter is null-checked here, but rbAuto_Checked does not check it.
+            // The parameter is null-checked here, as in rbAuto_Checked.
             if (viewModel != null && viewModel.CurrentGraphParameter != null)
             {
                 viewModel.CurrentGraphParameter.ManualScale = true;
@@ -82,7 +82,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.LogFile
         }
         private void rbAuto_Checked(object sender, RoutedEventArgs e)
         {
-            if (viewModel != null)
+            if (viewModel != null && viewModel.CurrentGraphParameter != null)
             {
                 viewModel.CurrentGraphParameter.ManualScale = false;
                 viewModel.CurrentGraphParameter.AutoScale = true;
