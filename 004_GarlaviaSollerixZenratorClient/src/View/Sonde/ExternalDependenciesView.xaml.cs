@@ -32,9 +32,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.Sonde
         {
             if (_updateExtDepTimer != null)
             {
+                if (_updateExtDepTimer.IsEnabled && _curDepTextBox != null && _curDepTextBox != sender)
+                {
+                    Timer_Tick(this, EventArgs.Empty);
+                }
                 _updateExtDepTimer.Stop();
             }
-            // When several boxes are edited within one pause, only the last one edited is saved.
+            // When another box is edited within one pause, the pending box is saved first.
             _curDepTextBox = (Control)sender;
             // This constructor starts the timer at once; replacing it on each keystroke saves 1000
             // ms after typing pauses.
