@@ -440,7 +440,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.Sonde
         {
             // Stopping makes the timer one-shot. Without it, the heights would be reapplied every
             // 100 ms and undo splitter drags.
-            _tmrBtnClickDelay.Stop();
+            ((DispatcherTimer)sneder).Stop();
 
             // Apply the row heights
             rowGraph.Height = _viewModel.GraphRowHeight;
