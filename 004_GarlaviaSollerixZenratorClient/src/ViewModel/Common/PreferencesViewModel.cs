@@ -177,9 +177,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
         {
             get
             {
-                // Assumes the index is below the list count; a selection kept after parameters are
-                // removed can point past the end.
-                if (SelectedParameterIndex >= 0)
+                // Returns null unless the index is below the list count; a selection kept after
+                // parameters are removed can point past the end.
+                if (SelectedParameterIndex >= 0 && SelectedParameterIndex < AllMergedParameters.Count)
                     return AllMergedParameters[SelectedParameterIndex];
                 
                 return null;
