@@ -214,10 +214,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
             set
             {
                 _parentVM = value;
-                // Unlike CreateAllSensors, this loop does not skip sensors whose AllParameters is
-                // null.
+                // Like CreateAllSensors, this loop skips sensors whose AllParameters is null.
                 foreach (SensorViewModel s in AllSensors)
                 {
+                    if (s.AllParameters == null)
+                        continue;
                     foreach (ParameterViewModel p in s.AllParameters)
                     {
                         p.ParentVM = ParentVM;
