@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
+using Garlavia.Sollerix.Zenrator.Client.ConfigFile;
 using Garlavia.Sollerix.Zenrator.Client.Model;
 using Garlavia.Sollerix.Zenrator.Client.Settings;
 using Garlavia.Sollerix.Zenrator.Common;
@@ -82,8 +83,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
         #region MethodS
 
         /// <summary>
-        /// Failures are only logged at debug level, and only the stack trace; the user sees
-        /// nothing.
+        /// Failures are logged at debug level with the message and stack trace, and the user is
+        /// shown the error.
         /// </summary>
         private void RunService()
         {
@@ -93,7 +94,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
             }
             catch (Exception ex)
             {                
-                Logger.Debug(string.Format("Error while running service. \nException: {0}", ex.StackTrace));
+                Logger.Debug(string.Format("Error while running service. \nException: {0}\n{1}", ex.Message, ex.StackTrace));
+                MainWindowViewModel.ShowBlockingPopupMessage(ExceptionTypes.Error, UIStrings.ExceptionTitle_Error, ex.Message);
             }
 
         }
