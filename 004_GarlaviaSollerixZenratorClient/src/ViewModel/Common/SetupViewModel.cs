@@ -38,7 +38,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
             _setupStruct = setup;
 
             DisplayName = UIStrings.CommModule_AddParameter;
-            // With no inputs InputList stays null, and CanSave then throws.
+            // With no inputs InputList stays null.
             if (_setup.InputCount > 0)
             {
                 _inputList = new ObservableCollection<InputStructureViewModel>();
@@ -183,7 +183,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
             get
             {
                 // Saving is allowed only while the first input's Value1 is positive.
-                if (InputList[0].Value1 > 0)
+                if (InputList != null && InputList.Count > 0 && InputList[0].Value1 > 0)
                     return true;
 
                 return false;
