@@ -157,7 +157,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
                 {
                     String sourceLine = reader.ReadLine();
                     string[] crcInfo = sourceLine.Split(',');
-                    CurrentUpdateCRCValue = UInt32.Parse(crcInfo[1], NumberStyles.HexNumber);
+                    UInt32 crcValue;
+                    if (crcInfo.Length > 1 && UInt32.TryParse(crcInfo[1], NumberStyles.HexNumber, NumberFormatInfo.CurrentInfo, out crcValue))
+                    {
+                        CurrentUpdateCRCValue = crcValue;
+                    }
                 }
                 reader.Close();
             }
