@@ -549,8 +549,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
         }
 
         /// <summary>
-        /// The dialog's OK is allowed only when the original location validates, not the edit
-        /// clone.
+        /// The dialog's OK is allowed only when the edit clone validates, or the original location
+        /// when no edit is in progress.
         /// </summary>
         protected override bool OnOk
         {
@@ -602,7 +602,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
             {
                 //Save existing location
 
-                if (!_locationEdit.IsValid)
+                if (_locationEdit == null || !_locationEdit.IsValid)
                 {
                     throw new InvalidOperationException("Unable to save");
                 }
@@ -687,19 +687,20 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
         }
 
         private bool IsNewLocation { get { return !GlobalSettings.Instance.LocationRepo.ContainsLocation(_location); } }
-        private bool CanSave { get { return _location.IsValid; } }
+        private bool CanSave { get { return (_locationEdit ?? _location).IsValid; } }
 
         string IDataErrorInfo.Error
         {
-            get { return ((IDataErrorInfo)_location).Error; }
+            get { return ((IDataErrorInfo)(_locationEdit ?? _location)).Error; }
         }
 
         string IDataErrorInfo.this[string propertyName]
         {
             get
             {
-                // Validation is delegated to the original location, not to the edit clone.
-                var error = ((IDataErrorInfo)_location)[propertyName];
+                // Validation is delegated to the edit clone while an edit is in progress, and to
+                // the original location otherwise.
+                var error = ((IDataErrorInfo)(_locationEdit ?? _location))[propertyName];
 
                 // Dirty the commands registered with CommandManager such as 
                 // our Save command, so that they are queried to see if they
