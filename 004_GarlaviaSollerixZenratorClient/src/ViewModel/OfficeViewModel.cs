@@ -40,8 +40,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
             }
         }
         /// <summary>
-        /// OK is accepted only when the original office is valid, while edits go into the clone;
-        /// the two can give different results.
+        /// OK is accepted only when the office being edited is valid, which is the clone while
+        /// an edit is open.
         /// </summary>
         protected override bool OnOk
         {
@@ -200,7 +200,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
             }
             else
             {
-                if(!_officeEdit.IsValid)
+                if(_officeEdit == null || !_officeEdit.IsValid)
                     throw new InvalidOperationException("Unable to save");
 
                 bool success = GlobalSettings.Instance.OfficeRepo.EditOffice(_officeEdit);
@@ -232,7 +232,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
 
         private bool CanSave
         {
-            get { return _office.IsValid; }
+            get { return (_officeEdit ?? _office).IsValid; }
         }
         #endregion // Private Helpers
 
@@ -240,11 +240,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
 
         string IDataErrorInfo.Error
         {
-            get { return (_office as IDataErrorInfo).Error; }
+            get { return ((_officeEdit ?? _office) as IDataErrorInfo).Error; }
         }
 
         /// <summary>
-        /// Validation always reads the original office, not the clone being edited.
+        /// Validation reads the clone being edited when one is open, else the original office.
         /// </summary>
         string IDataErrorInfo.this[string propertyName]
         {
@@ -252,7 +252,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
             {
                 string error = null;
 
-                error = (_office as IDataErrorInfo)[propertyName];
+                error = ((_officeEdit ?? _office) as IDataErrorInfo)[propertyName];
 
                 // Allow the view to update its CommandBindings, if appropriate.
                 CommandManager.InvalidateRequerySuggested();
