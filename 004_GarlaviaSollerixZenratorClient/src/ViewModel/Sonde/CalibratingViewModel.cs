@@ -1322,6 +1322,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
             catch (Exception e)
             {
                 Logger.Error(string.Format("Error Saving Calibration. \nException: {0}", e.StackTrace));
+                MainWindowViewModel.ShowBlockingPopupMessage(ExceptionTypes.Error, UIStrings.Calibration_CalibrationFailed, e.Message);
             }
             finally
             {
@@ -1480,6 +1481,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
         bool _SetupSecondaryGroupForSystemData = false;
         bool _SetupSecondaryGroupForDirectData = false;
         bool _SetupDepenentGroupForSystem = false;
+        bool _DependentGroupHasAllParams = false;
         /// <summary>
         /// The dependent-group flag is not reset here, so that group is set up only once per
         /// instance.
@@ -1578,6 +1580,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                 // calls with the other flag still read using the first call's layout.
                 SetupDepenentGroupForSystem(getAllParams);
                 _SetupDepenentGroupForSystem = true;
+                _DependentGroupHasAllParams = getAllParams;
             }
 
             THEPISysParamValRep[] values = new THEPISysParamValRep[] { };
@@ -1615,10 +1618,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
             }
             else
             {
-                // Starts past the end of a dependencies-only group (size = dependency count), so
-                // the loop below reads nothing unless the slave returns the longer all-parameters
-                // layout.
-                index = Sensor.AllDependencies.Count + SecondaryParameters.Count + 1;
+                // Starts at the first dependency of the layout the group was set up with: after
+                // the primary and secondaries in the all-parameters layout, else at 0.
+                index = _DependentGroupHasAllParams ? SecondaryParameters.Count + 1 : 0;
             }
             foreach (ParameterViewModel pvm in Sensor.AllDependencies)
             {
