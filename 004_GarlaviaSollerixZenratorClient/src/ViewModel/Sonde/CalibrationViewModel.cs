@@ -38,17 +38,17 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
         {
             // This view model owns the parameter view models it created and disposes them with
             // itself.
-            if (null != SecondaryParameters)
+            if (null != _secondaryParameters)
             {
-                foreach (var p in SecondaryParameters)
+                foreach (var p in _secondaryParameters)
                 {
                     p.Dispose();
                 }
             }
 
-            if (null != PrimaryParameter)
+            if (null != _primaryParameter)
             {
-                PrimaryParameter.Dispose();
+                _primaryParameter.Dispose();
             }
         }
 
