@@ -598,7 +598,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                 byte calnum = 0;
 
                 // Background device traffic is held back during the save. If an exception is
-                // thrown, this flag is not reset to false, because the reset is skipped.
+                // thrown, this flag is reset to false in the catch block.
                 GlobalSettings.Instance.MinimizeCommunicationToDevice = true;
 
                 GlobalSettings.Instance.Calibrating = false;
@@ -626,6 +626,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
             }
             catch (Exception e)
             {
+                GlobalSettings.Instance.MinimizeCommunicationToDevice = false;
                 Logger.Debug(string.Format("Unable To save calibration check. \nException: {0}", e.StackTrace));
             }
         }
