@@ -259,11 +259,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                 // Couldn't get the CRC FILE through FTP - so use HTTP
                 AlvoviaHTTP http;
 
-                _http = http = new AlvoviaHTTP();
+                http = new AlvoviaHTTP();
                 using (http)
                 {
-                    _http.DownloadAlvoviaPercentUpdated += _http_DownloadAlvoviaPercentUpdate;
-                    _http.DownloadFile(_http.FFCrcListFilePath, crcListFName2);
+                    http.DownloadAlvoviaPercentUpdated += _http_DownloadAlvoviaPercentUpdate;
+                    http.DownloadFile(http.FFCrcListFilePath, crcListFName2);
                 }
             }
 
@@ -423,9 +423,17 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                 }
 
                 // Now try downloading via HTTP
-                await _http.DownloadFileAsync(
-                    new Uri(_http.BaseUri, _http.FirmwareFolderRelative(FirmwareFileName)),
-                    SensorsToUpdate[UpdateNum - 1].LocalFirmwareFilePath);
+                try
+                {
+                    await _http.DownloadFileAsync(
+                        new Uri(_http.BaseUri, _http.FirmwareFolderRelative(FirmwareFileName)),
+                        SensorsToUpdate[UpdateNum - 1].LocalFirmwareFilePath);
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error("HTTP firmware download failed", ex);
+                    DownloadSuccess = false;
+                }
 
             } // end if (bHTTP)
         }
