@@ -86,6 +86,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                 {
                     _wsSettingsFirmware.CheckForUpdatesLocally();
                 }
+
+                OnPropertyChanged("AreFirmwareUpdates");
+                OnPropertyChanged("FirmwareStatusImage");
+                OnPropertyChanged("FirmwareUpdateAlertsVisible");
+                OnPropertyChanged("FirmwareUpdateAvailableString");
             }
             catch (WebException)
             {
