@@ -253,16 +253,19 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
 
                 if (doChange)      // If nothing is active then can change to a different page.
                 {
-                    // The monitoring page is kept alive across page switches (it is reused by
-                    // ShowMonitoring), so it is not disposed here; every other outgoing page is
-                    // disposed before the new one replaces it.
-                    if (!(_workspace is MonitoringOverviewViewModel)) 
+                    // The monitoring and overview pages are kept alive across page switches (they
+                    // are reused by ShowMonitoring and ShowOverview), so they are not disposed here;
+                    // every other outgoing page is disposed before the new one replaces it.
+                    if (!(_workspace is MonitoringOverviewViewModel) && _workspace != _wsOverview) 
                     {
-                        // The workspace being disposed may be one of the cached page fields, and
-                        // those fields are not cleared, so a later Show method can reuse a
-                        // disposed instance (logging, calibration and graph are reused if
-                        // non-null).
+                        // The workspace being disposed may be one of the cached page fields; that
+                        // field is cleared so a later Show method builds a new instance.
                         _workspace.Dispose();
+                        if (_workspace == _wsLogging) _wsLogging = null;
+                        if (_workspace == _wsCalibration) _wsCalibration = null;
+                        if (_workspace == _wsGraph) _wsGraph = null;
+                        if (_workspace == _wsSettings) _wsSettings = null;
+                        if (_workspace == _wsSensorsDisplay) _wsSensorsDisplay = null;
                     }
                     _workspace = value;
                     _workspace.Activated();
