@@ -368,6 +368,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                 switch (DisplayView)
                 {
                     case LogFile.LogFileDisplayViewModel.DisplayViewEnum.SplitView:
+                        GridGraphViewClicked();
                         break;
                     case LogFile.LogFileDisplayViewModel.DisplayViewEnum.TableOnly:
                         GridViewClicked();
