@@ -216,15 +216,22 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
 
             if (useHttpProtocol)
             {
-                // No try/catch around the HTTP path, so a failure here propagates to the caller.
-                GlobalSettings.Instance.AlvoviaUpdateFileName = hoshttp.GetAlvoviaFileName(Utility.getVersion());
-
-                if (!string.IsNullOrEmpty(GlobalSettings.Instance.AlvoviaUpdateFileName))
+                // A failure on the HTTP path is treated as no update found.
+                try
                 {
-                    var parts1 = GlobalSettings.Instance.AlvoviaUpdateFileName.Split('-');
-                    var parts2 = parts1[1].Split('_');
-                    var verString = parts2[0];
-                    ALVOVIAUpdateVersion = hoshttp.ParseVersion(verString);
+                    GlobalSettings.Instance.AlvoviaUpdateFileName = hoshttp.GetAlvoviaFileName(Utility.getVersion());
+
+                    if (!string.IsNullOrEmpty(GlobalSettings.Instance.AlvoviaUpdateFileName))
+                    {
+                        var parts1 = GlobalSettings.Instance.AlvoviaUpdateFileName.Split('-');
+                        var parts2 = parts1[1].Split('_');
+                        var verString = parts2[0];
+                        ALVOVIAUpdateVersion = hoshttp.ParseVersion(verString);
+                    }
+                }
+                catch (Exception)
+                {
+                    GlobalSettings.Instance.AlvoviaUpdateFileName = string.Empty;
                 }
             }
         }
