@@ -144,10 +144,18 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Updates
                 }
                 this.SaveSettingToDB("ZipFilePath", directoryName);
                 this.ProgressLabelText = UIStrings.Calibration_Check;
-                bool success = await this.CheckZipFile(this.ZipFilePath);
-                if (success)
+                bool success;
+                try
                 {
-                    success = await this.ExtractFirmware(this.ZipFilePath);
+                    success = await this.CheckZipFile(this.ZipFilePath);
+                    if (success)
+                    {
+                        success = await this.ExtractFirmware(this.ZipFilePath);
+                    }
+                }
+                catch (Exception)
+                {
+                    success = false;
                 }
                 if (success)
                 {
