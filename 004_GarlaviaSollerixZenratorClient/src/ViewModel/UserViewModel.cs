@@ -163,7 +163,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
             }
             else
             {
-                if (!_userEdit.IsValid)
+                if (_userEdit == null || !_userEdit.IsValid)
                     throw new InvalidOperationException("Unable to save");                                
 
                 //save the existing user
@@ -213,7 +213,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
 
         string System.ComponentModel.IDataErrorInfo.Error
         {
-            get { return (_user as IDataErrorInfo).Error; }
+            get { return ((_userEdit ?? _user) as IDataErrorInfo).Error; }
         }
 
         string System.ComponentModel.IDataErrorInfo.this[string propertyName]
@@ -222,7 +222,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel
             {
                 string error = null;
 
-                error = (_user as IDataErrorInfo)[propertyName];
+                error = ((_userEdit ?? _user) as IDataErrorInfo)[propertyName];
 
                 // Let the RelayCommand know that the error state has changed
                 // so it will evaluate CanExecute again.
