@@ -46,8 +46,9 @@ namespace Garlavia.Sollerix.Zenrator.GenerateLogFile
                 _streamWriter = new StreamWriter(_filePath, append);
                 // The BinaryWriter writes straight to the StreamWriter's underlying stream, and
                 // nothing is written through the StreamWriter itself. All offsets in this class
-                // count only bytes written by this instance, starting at 0.
+                // are stream positions, starting at the stream's position when it is opened.
                 _binaryWriter = new BinaryWriter(_streamWriter.BaseStream);
+                _bytePosition = (uint)_binaryWriter.BaseStream.Position;
                 success = true;
             }
             catch (Exception)
