@@ -269,7 +269,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.LogFile
         private void Timer_Tick(object sneder, EventArgs e)
         {
             // Stopping on the first tick makes the timer fire only once.
-            _tmrBtnClickDelay.Stop();
+            ((System.Windows.Threading.DispatcherTimer)sneder).Stop();
             
             this.colGraph.Width = _viewModel.GraphColWidth;
             this.colGraph.MinWidth = _viewModel.GraphMinColWidth;

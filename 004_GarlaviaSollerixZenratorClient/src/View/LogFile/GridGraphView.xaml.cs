@@ -349,7 +349,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.LogFile
         /// </summary>
         private void Timer_Tick(object sneder, EventArgs e)
         {
-            _tmrBtnClickDelay.Stop();
+            ((DispatcherTimer)sneder).Stop();
 
             rowGraph.Height = _viewModel.GraphRowHeight;
             rowGrid.Height = _viewModel.GridRowHeight;

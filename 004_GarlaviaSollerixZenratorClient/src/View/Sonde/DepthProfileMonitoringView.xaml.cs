@@ -325,7 +325,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.Sonde
         private void Timer_Tick(object sneder, EventArgs e)
         {
             // Stopped on the first tick, making each timer one-shot.
-            _tmrBtnClickDelay.Stop();
+            ((DispatcherTimer)sneder).Stop();
 
             colGraph.Width = _viewModel.GraphColWidth;
             colGraph.MinWidth = _viewModel.GraphMinColWidth;
