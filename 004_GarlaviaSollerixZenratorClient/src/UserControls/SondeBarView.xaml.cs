@@ -89,7 +89,14 @@ namespace Garlavia.Sollerix.Zenrator.Client.UserControls
             }
             catch (Exception)
             {
-                Clipboard.SetText("");
+                try
+                {
+                    Clipboard.SetText("");
+                }
+                catch (Exception)
+                {
+                    // clipboard still unavailable...don't do anything
+                }
             }
         }
 
