@@ -33,7 +33,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (con.State == System.Data.ConnectionState.Open)
+                if (con != null && con.State == System.Data.ConnectionState.Open)
                 {
                     con.Close();
                 }

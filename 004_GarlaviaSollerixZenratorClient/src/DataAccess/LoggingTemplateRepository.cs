@@ -134,7 +134,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 }
                 finally
                 {
-                    if (con.State == System.Data.ConnectionState.Open)
+                    if (con != null && con.State == System.Data.ConnectionState.Open)
                         con.Close();
                 }
 
@@ -217,7 +217,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 }
                 finally
                 {
-                    if (con.State == System.Data.ConnectionState.Open)
+                    if (con != null && con.State == System.Data.ConnectionState.Open)
                         con.Close();
                 }
             }
@@ -337,7 +337,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             {
                 if (results != null)
                     results.Close();
-                if (con.State == System.Data.ConnectionState.Open)
+                if (con != null && con.State == System.Data.ConnectionState.Open)
                     con.Close();
             }
 
@@ -418,7 +418,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (con.State == System.Data.ConnectionState.Open)
+                if (con != null && con.State == System.Data.ConnectionState.Open)
                     con.Close();
             }
         }
@@ -452,7 +452,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (con.State == System.Data.ConnectionState.Open)
+                if (con != null && con.State == System.Data.ConnectionState.Open)
                     con.Close();
             }
 

@@ -54,7 +54,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 {
                     reader.Close();
                 }
-                if (con.State == System.Data.ConnectionState.Open)
+                if (con != null && con.State == System.Data.ConnectionState.Open)
                 {
                     con.Close();
                 }
@@ -163,7 +163,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (con.State == System.Data.ConnectionState.Open)
+                if (con != null && con.State == System.Data.ConnectionState.Open)
                 {
                     con.Close();
                 }
@@ -219,7 +219,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (con.State == System.Data.ConnectionState.Open)
+                if (con != null && con.State == System.Data.ConnectionState.Open)
                 {
                     con.Close();
                 }

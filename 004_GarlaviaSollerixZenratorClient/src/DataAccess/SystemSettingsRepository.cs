@@ -46,7 +46,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (con.State == System.Data.ConnectionState.Open)
+                if (con != null && con.State == System.Data.ConnectionState.Open)
                 {
                     con.Close();
                     con.Dispose();
@@ -99,7 +99,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             }
             finally
             {
-                if (con.State == System.Data.ConnectionState.Open)
+                if (con != null && con.State == System.Data.ConnectionState.Open)
                 {
                     con.Close();
                     con.Dispose();
@@ -189,7 +189,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 {
                     reader.Close();
                 }
-                if (con.State == System.Data.ConnectionState.Open)
+                if (con != null && con.State == System.Data.ConnectionState.Open)
                 {
                     con.Close();
                 }

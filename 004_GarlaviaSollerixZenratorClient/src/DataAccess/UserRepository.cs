@@ -96,7 +96,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 }
                 finally
                 {
-                    if (con.State == System.Data.ConnectionState.Open)
+                    if (con != null && con.State == System.Data.ConnectionState.Open)
                     {
                         con.Close();
                     }
@@ -150,7 +150,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                  }
                  finally
                  {
-                     if (con.State == System.Data.ConnectionState.Open)
+                     if (con != null && con.State == System.Data.ConnectionState.Open)
                      {
                          con.Close();
                      }
@@ -190,7 +190,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
              }
              finally
              {
-                 if (con.State == System.Data.ConnectionState.Open)
+                 if (con != null && con.State == System.Data.ConnectionState.Open)
                  {
                      con.Close();
                  }
@@ -285,7 +285,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 {
                     reader.Close();
                 }
-                if (con.State == System.Data.ConnectionState.Open)
+                if (con != null && con.State == System.Data.ConnectionState.Open)
                 {
                     con.Close();
                 }
