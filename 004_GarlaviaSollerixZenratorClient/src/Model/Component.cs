@@ -85,6 +85,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.Model
                 {
                     _statusBits = value;
                     _statusMessage = string.Empty;
+                    _diagMessage = string.Empty;
                     if (StatusChanged != null)
                         StatusChanged(this, null);
                 }
@@ -132,8 +133,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.Model
         {
             get
             {
-                // The message is built only while StatusBits is non-zero. It is then cached and
-                // never refreshed.
+                // The message is built only while StatusBits is non-zero. It is then cached until
+                // StatusBits changes.
                 if (StatusBits > 0 && String.IsNullOrEmpty(_diagMessage))
                 {
                     _diagMessage = CreateDiagMessage();
