@@ -12,7 +12,8 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
     public class ClientLogFileTests {
         static readonly DateTime Start = new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Local);
 
-        /// <summary>Writes a log of two entries (device headers, parameter 0x81F2, and a note in the second) and returns its bytes.</summary>
+        /// <summary>Writes a log of two entries (device headers, parameter 0x81F2, a note before it in the first and after it in
+        /// the second) and returns its bytes.</summary>
         internal static byte[] WriteLog(byte timeZone = 0x94) {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".hlf");
             var g = new LogFileGenerator();
@@ -32,6 +33,7 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
                 g.BeginLogEntry(Start.AddMinutes(i));
                 g.WriteDeviceHeaderPacket1(0, 1, 1, "AB12");
                 g.WriteDeviceHeaderPacket2(5, 0x0185, Start.AddDays(-30));
+                if (i == 0) g.WriteUserPacket(0, "probe lowered");
                 g.WriteDataPacket((byte)i, 0x81F2, 7.5f + i);
                 if (i == 1) g.WriteUserPacket(0, "sample taken at the pier");
                 g.EndLogEntry();
@@ -60,7 +62,9 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
             ComponentInfo device = readings[0].CompInfo;
             Assert.Equal(new object[] { (byte)1, (byte)1, "AB12", (byte)5, (byte)3, (byte)5, Start.AddDays(-30) },
                 new object[] { device.DeviceFamily, device.DeviceModel, device.SerialNumber, device.DiagCode, device.FirmwareMajor, device.FirmwareMinor, device.ManufactureDate });
-            TDataPoint note = ((List<TDataPoint>)data[(ushort)0]).Single();
+            var notes = (List<TDataPoint>)data[(ushort)0];
+            Assert.Equal(new[] { "probe lowered", "sample taken at the pier" }, notes.Select(n => n.DisplayValue));
+            TDataPoint note = notes[1];
             Assert.Equal(new object[] { "sample taken at the pier", PacketTypeEnum.User, Start.AddMinutes(1) }, new object[] { note.DisplayValue, note.PacketType, note.TimeStamp });
         }
 

@@ -79,6 +79,15 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
             }
         }
 
+        [Fact]
+        public void SensorStatusMessageFollowsANewStatusByte() {
+            var sensor = new SensorViewModel(new Component { Name = "pH", DeviceAddress = 3, ComponentNumber = 1 }, false);
+            sensor.StatusByte = 2;
+            string first = sensor.StatusMessage;
+            sensor.StatusByte = 8;
+            Assert.Equal(new[] { "Calibration Due", "Sensor Fault" }, new[] { first, sensor.StatusMessage });
+        }
+
         static ParameterViewModel Param(ushort id, string units = "C") {
             return new ParameterViewModel(Parameter.CreateParameter(id, "Temperature", units, 0, 100));
         }
