@@ -281,7 +281,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.Code
             {
                 string line = reader.ReadLine();
                 string[] parts = line.Split(',');
-                result.Add(parts[0], UInt32.Parse(parts[1], System.Globalization.NumberStyles.HexNumber));
+                if (parts.Length < 2)
+                { continue; }
+                result[parts[0]] = UInt32.Parse(parts[1], System.Globalization.NumberStyles.HexNumber);
             }
 
             return result;

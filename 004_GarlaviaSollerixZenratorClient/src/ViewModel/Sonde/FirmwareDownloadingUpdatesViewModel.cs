@@ -303,7 +303,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                 {
                     String line = sr.ReadLine();
                     String[] parts = line.Split(',');
-                    _crcDictionary.Add(parts[0], uint.Parse(parts[1], NumberStyles.HexNumber));
+                    if (parts.Length < 2)
+                    { continue; }
+                    _crcDictionary[parts[0]] = uint.Parse(parts[1], NumberStyles.HexNumber);
                 }
             }
         }
