@@ -51,6 +51,7 @@ namespace Garlavia.Sollerix.HEPI
             {
                 this.ParseError = true;
                 this.ParseErrorDescription = "DeviceBootloaderFlashEraseCommand.DecodeResponse " + ex.Message;
+                result = false;
             }
             return result;
         }

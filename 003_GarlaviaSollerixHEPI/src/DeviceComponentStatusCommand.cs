@@ -45,7 +45,7 @@ namespace Garlavia.Sollerix.HEPI
                 // localize guard case.
                 if (data.Length != this.ResponseSizeInBytes)
                 {
-                    this.ParseError = false;
+                    this.ParseError = true;
                     this.ParseErrorDescription
                        = "DeviceComponentStatusCommand.DecodeResponse: The number of bytes returned are not correct.";
 
