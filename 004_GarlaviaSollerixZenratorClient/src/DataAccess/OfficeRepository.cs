@@ -88,6 +88,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message);
+                    return;
                 }
                 finally
                 {

@@ -93,6 +93,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message);
+                    return;
                 }
                 finally
                 {
