@@ -8,7 +8,7 @@ using Garlavia.Sollerix.Zenrator.HLFFParser;
 using Xunit;
 
 namespace Garlavia.Sollerix.Zenrator.Tests {
-    /// <summary>An HLF log written by the log-file generator (005), read back by the client's LogFileParser.</summary>
+    /// <summary>An HLF log written by the log-file generator, read back by the client's LogFileParser.</summary>
     public class ClientLogFileTests {
         static readonly DateTime Start = new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Local);
 

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Garlavia.Sollerix.Zenrator.Tests {
     /// <summary>
-    /// The Parser (001) on the shipped HCFF.db (004_GarlaviaSollerixZenratorClient/HCFF/HCFF.sql): family 1, model 1,
+    /// The configuration parser on the shipped HCFF.db (Garlavia.Sollerix.Zenrator.Client/HCFF/HCFF.sql): family 1, model 1,
     /// component 1 "System" (battery level, date/time and audio setups), component 2 "Temperature Sensor"
     /// (temperature, averaging setup with two predefined setups, a self-test service, a 1-point calibration).
     /// </summary>

@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace Garlavia.Sollerix.Zenrator.Common
 {
-    // The device configuration as read from HCFF.db by ConfigSQLiteParser (001) and used by the client (004).
+    // The device configuration as read from HCFF.db by ConfigSQLiteParser and used by the client.
     // C-style structs with public fields: callers fill array elements in place and rely on copy semantics.
 
     /// <summary>One 4-byte value, written through one view and read through another.</summary>

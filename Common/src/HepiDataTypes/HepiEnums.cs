@@ -1,6 +1,6 @@
 namespace Garlavia.Sollerix.Zenrator.Common.HepiDataTypes
 {
-    // The HEPI protocol's enumerations, shared by the protocol library (003) and the client (004).
+    // The HEPI protocol's enumerations, shared by the protocol library and the client.
     // Where the protocol's own files fix no number, the values below were chosen here (see README).
 
     /// <summary>Result of CommunicationModule.ExecuteCommand and of the client's HEPICom calls.</summary>

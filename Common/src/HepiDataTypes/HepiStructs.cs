@@ -2,7 +2,7 @@ using System;
 
 namespace Garlavia.Sollerix.Zenrator.Common.HepiDataTypes
 {
-    // The HEPI protocol's records as the command classes (003) decode or send them and the client (004) reads them.
+    // The HEPI protocol's records as the command classes decode or send them and the client reads them.
     // C-style structs with public fields: the decoders fill array elements in place.
 
     /// <summary>Description part of a device report.</summary>
