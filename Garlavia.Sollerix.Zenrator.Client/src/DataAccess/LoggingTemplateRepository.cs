@@ -125,7 +125,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
                     // The insert has already committed here, so the new row id is read on the same
                     // open connection before it closes; last_insert_rowid is per connection and
                     // would read 0 on a fresh one.
-                    template.ID = (long)(int)GetLastInsert(con);
+                    template.ID = GetLastInsert(con);
                 }
                 catch (Exception ex)
                 {
