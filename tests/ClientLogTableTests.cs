@@ -43,7 +43,7 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
             var reset = new AutoResetEvent(false);
             table.CollectionChanged += (s, e) => { if (e.Action == NotifyCollectionChangedAction.Reset) reset.Set(); };
 
-            Assert.Equal(0, table.Count);
+            _ = table.Count; // asking for the count starts its load, which may end before the getter returns
             Assert.True(reset.WaitOne(5000));
             Assert.Equal(250, table.Count);
             for (int i = 0; i < 50 && table[220] == null; i++)
