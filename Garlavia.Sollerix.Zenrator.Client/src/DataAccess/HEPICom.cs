@@ -539,49 +539,44 @@ namespace Garlavia.Sollerix.Zenrator.Client.DataAccess
             bool bootloaderMode = false;
             // USBPort is swapped to the probed port for the duration of the command and then
             // restored. Both the command and the cache updates act on _currentDevice and USBPort.
-            // If a check below throws, the swap is undone first.
+            // It is restored however the probe ends, also when a check below throws.
             var origUsbPort = USBPort;
             USBPort = port;
-            var cmd = new DeviceBootloaderFirmwareAttributesCommand(GetDeviceAddress(deviceType));
-            cmd.DeviceAddress = deviceAddress;
-            // The file size is only there to form a valid attributes request. Probing runs on a
-            // 1024-byte request and no firmware is sent.
-            cmd.FileSizeInBytes = 1024;
-
-            _logger.DebugFormat("Doing a device bootloader firmware attributes command (Device Address = {0}, File Size = {1}) (0xF1)", cmd.DeviceAddress, cmd.FileSizeInBytes);
-            HEPI_ErrorCodesEnum retVal;
             try
             {
-                retVal = _currentDevice.ExecuteCommand(cmd, 2);
+                var cmd = new DeviceBootloaderFirmwareAttributesCommand(GetDeviceAddress(deviceType));
+                cmd.DeviceAddress = deviceAddress;
+                // The file size is only there to form a valid attributes request. Probing runs on a
+                // 1024-byte request and no firmware is sent.
+                cmd.FileSizeInBytes = 1024;
+
+                _logger.DebugFormat("Doing a device bootloader firmware attributes command (Device Address = {0}, File Size = {1}) (0xF1)", cmd.DeviceAddress, cmd.FileSizeInBytes);
+                HEPI_ErrorCodesEnum retVal = _currentDevice.ExecuteCommand(cmd, 2);
+                _logger.DebugFormat("Firmware attributes result = {0}, response status = {1}  (PageSize = {2})", retVal, cmd.ResponseStatus, cmd.ProgramFlashPageSize);
+
+                if (CheckForCommErrors(cmd, false))
+                {
+                    throw new CommErrorException("Error checking if device is in bootloader mode");
+                }
+
+                if (CheckForParseErrors(cmd, false))
+                {
+                    throw new ParseErrorException("Error checking if device is in bootloader mode");
+                }
+
+                if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
+                {
+                    //HEPI_ResponseStatus.OK is Zero
+                    bootloaderMode = (cmd.ResponseStatus == (byte)Common.HepiDataTypes.HEPI_ResponseStatus.OK);
+                    _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
+                    // since this was a bootloader only command it has to be a com module
+                    _deviceTypeTable[USBPort.Descriptor.PathName] = DeviceTypeEnum.ComModule;
+                }
             }
-            catch (Exception)
+            finally
             {
                 USBPort = origUsbPort;
-                throw;
             }
-            _logger.DebugFormat("Firmware attributes result = {0}, response status = {1}  (PageSize = {2})", retVal, cmd.ResponseStatus, cmd.ProgramFlashPageSize);
-
-            if (CheckForCommErrors(cmd, false))
-            {
-                USBPort = origUsbPort;
-                throw new CommErrorException("Error checking if device is in bootloader mode");
-            }
-
-            if (CheckForParseErrors(cmd, false))
-            {
-                USBPort = origUsbPort;
-                throw new ParseErrorException("Error checking if device is in bootloader mode");
-            }
-
-            if (retVal == HEPI_ErrorCodesEnum.HEPI_NO_ERROR)
-            {
-                //HEPI_ResponseStatus.OK is Zero
-                bootloaderMode = (cmd.ResponseStatus == (byte)Common.HepiDataTypes.HEPI_ResponseStatus.OK);
-                _lastDeviceCommunicationTable[USBPort.Descriptor.PathName] = DateTime.Now;
-                // since this was a bootloader only command it has to be a com module
-                _deviceTypeTable[USBPort.Descriptor.PathName] = DeviceTypeEnum.ComModule;
-            }
-            USBPort = origUsbPort;
             return bootloaderMode;
         }
 
