@@ -36,12 +36,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.Model
         {
             get
             {
-                // The ID joins the decimal text of DeviceAddress and ComponentNumber, so address
-                // 12 with component 3 gives 123. Address 1 with component 23 also gives 123. The
-                // value is cached once it is non-zero, so set both fields before the first read;
-                // later changes to them are ignored.
+                // The ID joins the decimal text of DeviceAddress and ComponentNumber, the number
+                // written with three digits, so address 12 with component 3 gives 12003 and
+                // address 1 with component 23 gives 1023. The value is cached once it is
+                // non-zero, so set both fields before the first read; later changes to them are
+                // ignored.
                 if (_id == 0)
-                { _id = Int64.Parse(String.Format("{0}{1}", DeviceAddress, ComponentNumber)); }
+                { _id = Int64.Parse(String.Format("{0}{1:000}", DeviceAddress, ComponentNumber)); }
                 return _id;
             }
         }
