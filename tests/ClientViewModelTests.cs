@@ -88,6 +88,24 @@ namespace Garlavia.Sollerix.Zenrator.Tests {
             Assert.Equal(new[] { "Calibration Due", "Sensor Fault" }, new[] { first, sensor.StatusMessage });
         }
 
+        [Fact]
+        public void SensorsAreToldApartByAddressAndComponentNumber() {
+            var pH = new SensorViewModel(new Component { Name = "pH", DeviceAddress = 12, ComponentNumber = 3 }, false);
+            var oxygen = new SensorViewModel(new Component { Name = "DO", DeviceAddress = 1, ComponentNumber = 23 }, false);
+            Assert.NotEqual(pH.ID, oxygen.ID);
+        }
+
+        [Fact]
+        public void LastCalibrationIsLeftAsItWasWhenTheReportHoldsNoStateForTheSensor() {
+            using (var dev = new PlayedDevice(p => p[1] == (byte)HEPI_CmdId_Enum.DeviceReport ? ModelReport : null)) {
+                GlobalSettings.Instance.HepiCom = new HEPICom { USBPort = dev.Module };
+                // The report holds one component state; the sensor is the second component.
+                var sensor = new SensorViewModel(new Component { Name = "pH", DeviceAddress = 3, ComponentNumber = 2, ComponentIndex = 1 }, false);
+                sensor.UpdateLastCalibrationType();
+                Assert.Equal(0, sensor.LastCalibrationIndex);
+            }
+        }
+
         static ParameterViewModel Param(ushort id, string units = "C") {
             return new ParameterViewModel(Parameter.CreateParameter(id, "Temperature", units, 0, 100));
         }

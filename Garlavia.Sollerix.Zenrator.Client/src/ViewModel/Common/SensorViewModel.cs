@@ -141,8 +141,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
                 if (_isSonde && !GlobalSettings.Instance.SondeInBootloaderMode)
                 {
                     // This reads the calibration state from the device right after GetCalibrations
-                    // starts its worker. _calibrations may not be filled yet, so
-                    // LastCalibrationType can come out empty here.
+                    // starts its worker. _calibrations may not be filled yet, so the worker's
+                    // completion names LastCalibrationType again from the full list.
                     ReloadCalibrationData();
                 }
             }
@@ -365,6 +365,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
         /// <param name="e"></param>
         void _getCalibrationsWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (LastCalibrationIndex > 0 && LastCalibrationIndex - 1 < AllCalibrations.Count)
+            {
+                LastCalibrationType = _calibrations[LastCalibrationIndex - 1].Name;
+            }
+            OnPropertyChanged("LastCalibrationType");
             OnPropertyChanged("ShortCalibrationDate");
             OnPropertyChanged("CalibrationExpiration");
         }
@@ -1391,6 +1396,12 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Common
             if (DateTime.Now >= _lastCalTypeRefreshTime)
             {
                 THEPIDeviceReport report = GlobalSettings.Instance.HepiCom.GetLastCalibrationInfo(_sensor.DeviceAddress);
+                // As in ReloadCalibrationData, a report without this component's state changes
+                // nothing.
+                if (report.ComponentState == null || _sensor.ComponentIndex >= report.ComponentState.Length)
+                {
+                    return;
+                }
                 // LastCalibrationIndex is 1-based and 0 means none. An index of 2 picks
                 // _calibrations[1], the second visible calibration.
                 LastCalibrationIndex = (byte)report.ComponentState[_sensor.ComponentIndex].LastCalibrationIndex;
