@@ -56,6 +56,10 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
         /// </summary>
         private bool _toolTipVisible;
         /// <summary>
+        /// The text of the tooltip being shown
+        /// </summary>
+        private string _toolTipText;
+        /// <summary>
         /// Constructor for the log file monitoring model
         /// </summary>
         /// <param name="lfvm">the log file view model to graph</param>
@@ -261,7 +265,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
         private void ViewOptionsChanged(object sender, EventArgs e)
         {
             // will tick after 100 milliseconds because thats enough time to see if there
-            // will be more changes
+            // will be more changes; a change within that time starts the wait again
+            if (_timer != null)
+                _timer.Stop();
             _timer = new System.Windows.Threading.DispatcherTimer(
                 new TimeSpan(0, // days
                              0, // hours
@@ -667,7 +673,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
                 float maxDepth = 0;
                 foreach (ParameterViewModel alvm in Parameters)
                 {
-                    for (int j = 0; j < alvm.AllDataPoints.Count; j++)
+                    // Points are paired with the depth sensor's by index, so only as many as it has.
+                    for (int j = 0; j < alvm.AllDataPoints.Count && j < _logFileVM.AllParameters[_logFileVM.DepthSensorIdx].AllDataPoints.Count; j++)
                     {
                         //  put the reported depth into the graph's depth array
                         Pesgo1.PeData.Y[cntr, j] = (float)(_logFileVM.AllParameters[_logFileVM.DepthSensorIdx].AllDataPoints[j].Value.Value) * -1;
@@ -690,8 +697,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
 
 
                 // When the call comes from a non-UI thread, the refresh is marshalled onto the
-                // control's thread, and that path also resets the cached image. On the UI thread
-                // it only refreshes.
+                // control's thread. Either way the cached image is reset before the refresh.
                 if (Pesgo1.InvokeRequired)
                 {
                     SetRefreshCallback d = new SetRefreshCallback(SetRefresh);
@@ -701,7 +707,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
                 }
                 else
                 {
-                    Pesgo1.Refresh();
+                    SetRefresh();
                 }
             }
         }
@@ -761,14 +767,15 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
         /// <param name="pY">Y Position on Forms to show at</param>
         private void ShowDataToolTip(string strText, int pX, int pY)
         {
-            // Only one tooltip can be shown at a time. The text is not updated while it is
-            // visible, so moving to another point keeps the old text until the mouse leaves every
-            // hot spot.
-            if (_toolTip != null && _toolTipVisible)
+            // Only one tooltip can be shown at a time. While it is visible it is shown again only
+            // when the text changes, as when the mouse moves straight onto another point.
+            if (_toolTip != null && _toolTipVisible && strText == _toolTipText)
                 return; // already being displayed
             // A new ToolTip is created each time the tooltip is shown after being hidden, and the
             // previous one is not disposed.
-            _toolTip = new ToolTip();
+            if (_toolTip == null || !_toolTipVisible)
+                _toolTip = new ToolTip();
+            _toolTipText = strText;
             // The tooltip is placed 25 pixels below the cursor so the pointer does not cover it.
             Point temp = new Point(pX, pY + 25);
             _toolTip.Show(strText, Pesgo1, temp);

@@ -26,6 +26,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
     private bool _autoScaleDepth = true;
     private ToolTip _toolTip;
     private bool _toolTipVisible;
+    private string _toolTipText;
 
     public float MaxDepth
     {
@@ -173,7 +174,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
         this.Pesgo1.Invoke(d, new object[] { });
       }
       else
-        this.Pesgo1.Refresh();
+        SetRefresh();
     }
     
     private void DataCaptured(object sender, EventArgs e)
@@ -604,7 +605,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
           this.Pesgo1.Invoke(d, new object[] { });
         }
         else
-          this.Pesgo1.Refresh();
+          SetRefresh();
 
         /// Increment the Index by 1 to Plot the next point
         _curDataPoint++;
@@ -698,7 +699,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
 
     private void SetRefresh()
     {
-      // Rebuilds the cached chart image so that data written from a worker thread shows up after
+      // Rebuilds the cached chart image so that the data and settings written since show up after
       // the refresh.
       Pesgo1.PeFunction.ReinitializeResetImage();
       Pesgo1.Refresh();
@@ -817,11 +818,13 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
 
     private void ShowDataToolTip(string strText, int pX, int pY)
     {
-      // While a tooltip is showing, no new one is created, so its text stays as it was until the
-      // mouse leaves all data points and hides it.
-      if (_toolTip != null && _toolTipVisible)
+      // While a tooltip is showing, no new one is created; it is shown again only when its text
+      // changes, as when the mouse moves straight onto another data point.
+      if (_toolTip != null && _toolTipVisible && strText == _toolTipText)
         return;
-      _toolTip = new ToolTip();
+      if (_toolTip == null || !_toolTipVisible)
+        _toolTip = new ToolTip();
+      _toolTipText = strText;
       // Placed 25 pixels below the cursor so the tooltip does not cover the hovered point.
       System.Drawing.Point point = new System.Drawing.Point(pX, pY + 25);
       _toolTip.Show(strText, this.Pesgo1, point);
