@@ -570,10 +570,10 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
         {
             UIServices.SetBusyState();
 
-            SaveCalibrationCheck(userFail);
+            bool saved = SaveCalibrationCheck(userFail);
 
             //After saving the check, show the calibration overview
-            if (ParentVM != null && ParentVM.ParentVM != null)
+            if (saved && ParentVM != null && ParentVM.ParentVM != null)
             {
                 ((MainCalibrationWorkspaceViewModel)ParentVM.ParentVM).ShowCalibrationOverview();
             }
@@ -588,7 +588,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
             }
         }
 
-        private void SaveCalibrationCheck(bool userFail)
+        private bool SaveCalibrationCheck(bool userFail)
         {
             try
             {
@@ -623,11 +623,14 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                 _sensor.NewCalibrationStored();
 
                 GlobalSettings.Instance.MinimizeCommunicationToDevice = false;
+                return true;
             }
             catch (Exception e)
             {
                 GlobalSettings.Instance.MinimizeCommunicationToDevice = false;
-                Logger.Debug(string.Format("Unable To save calibration check. \nException: {0}", e.StackTrace));
+                Logger.Error(string.Format("Unable To save calibration check. \nException: {0}", e.StackTrace));
+                MainWindowViewModel.ShowBlockingPopupMessage(ExceptionTypes.Error, UIStrings.Calibration_CalibrationFailed, e.Message);
+                return false;
             }
         }
 
