@@ -59,10 +59,9 @@ namespace Garlavia.Sollerix.Zenrator.Client.View.Sonde
                 {
                     ((ParameterViewModel)_curDepTextBox.DataContext).UpdateValue(((TextBox)_curDepTextBox).Text);
                     float extDepValue;
-                    // AllowDecimalPoint alone rejects signs and spaces: "12.5" parses where '.' is
-                    // the decimal separator, "-3" is not saved, though UpdateValue already
-                    // received it.
-                    if (float.TryParse(((TextBox)_curDepTextBox).Text, NumberStyles.AllowDecimalPoint, CultureInfo.CurrentCulture, out extDepValue))
+                    // The text is read as UpdateValue reads it, so a value the view model holds,
+                    // such as "-3", is also saved.
+                    if (float.TryParse(((TextBox)_curDepTextBox).Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out extDepValue))
                     {
                         ushort extDepParamID = ((ParameterViewModel)_curDepTextBox.DataContext).ID;
                         GlobalSettings.Instance.HepiCom.SaveExternalDependancyValue(extDepParamID, extDepValue);
