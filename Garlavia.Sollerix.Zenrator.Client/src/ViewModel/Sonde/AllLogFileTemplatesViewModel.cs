@@ -106,12 +106,17 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
         public void Edit()
         {
             LogFileTemplateViewModel copy = this.CurrentLogFileTemplateViewModel;
+            string templateName = copy.TemplateName;
 
-            // The dialog edits the live view model, so its changes stay in memory even if the
-            // dialog is cancelled; Save only persists them.
+            // The dialog edits the live view model's name; Save persists it, and a cancelled
+            // dialog puts the name back.
             if (_dialogService.ShowDialog<PopupWindowView>(this, copy).Value)
             {
                 copy.Save();
+            }
+            else
+            {
+                copy.TemplateName = templateName;
             }
         }
 
