@@ -331,6 +331,8 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
         /// </summary>
         private void StartStabilizing(object sender, EventArgs e)
         {
+            // The worker running this loop, not a later one started after Back.
+            BackgroundWorker worker = (BackgroundWorker)sender;
             bool _success = true;
             // Reduces other device traffic while the check runs; CancelCheck sets it back to
             // false.
@@ -342,7 +344,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
                 THEPIDevCalCheckResponse response;
                 do
                 {
-                    if (_pbworker.CancellationPending == true)
+                    if (worker.CancellationPending == true)
                     {
                         Logger.Warn(string.Format("Calibration Check Canceled."));
                         _success = false;
@@ -372,7 +374,7 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.Sonde
             }
             // The completion screen is shown only if calibration mode is still on and no cancel
             // was requested; a cancel that broke the loop lands in the else branch.
-            if (GlobalSettings.Instance.Calibrating && !_pbworker.CancellationPending)
+            if (GlobalSettings.Instance.Calibrating && !worker.CancellationPending)
             {
                 ShowCalcheckComplete(_success);
             }
