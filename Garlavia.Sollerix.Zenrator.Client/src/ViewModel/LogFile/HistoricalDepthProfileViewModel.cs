@@ -671,10 +671,11 @@ namespace Garlavia.Sollerix.Zenrator.Client.ViewModel.LogFile
                 float curValueFloat = 0;
                 int cntr = 0;
                 float maxDepth = 0;
+                // Points are paired with the depth sensor's by index, so only as many as it has.
+                int depthPointCount = _logFileVM.AllParameters[_logFileVM.DepthSensorIdx].AllDataPoints.Count;
                 foreach (ParameterViewModel alvm in Parameters)
                 {
-                    // Points are paired with the depth sensor's by index, so only as many as it has.
-                    for (int j = 0; j < alvm.AllDataPoints.Count && j < _logFileVM.AllParameters[_logFileVM.DepthSensorIdx].AllDataPoints.Count; j++)
+                    for (int j = 0; j < alvm.AllDataPoints.Count && j < depthPointCount; j++)
                     {
                         //  put the reported depth into the graph's depth array
                         Pesgo1.PeData.Y[cntr, j] = (float)(_logFileVM.AllParameters[_logFileVM.DepthSensorIdx].AllDataPoints[j].Value.Value) * -1;
